@@ -1,0 +1,7 @@
+/// <summary>
+/// Anything that keeps a per-round record.
+/// </summary>
+public interface IRounder
+{
+    RoundRecorder Recorder { get; }
+}

@@ -1,0 +1,9 @@
+using System;
+
+public class RoundCounterException :Exception{
+    public RoundCounterException(string msg) : base(msg) {
+    }
+
+    public RoundCounterException() {
+    }
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+
+
+
+public class T1 : MonoBehaviour
+{
+
+
+    /// <summary>
+    /// Logs enable and disable so a test can watch activation changes.
+    /// </summary>
+    void OnEnable()
+    {
+        Debug.Log("OnEnable");
+    }
+
+    void OnDisable()
+    {
+        Debug.Log("Disbale");
+    }
+}
