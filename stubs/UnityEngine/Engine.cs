@@ -17,6 +17,7 @@ namespace UnityEngine
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
         private static readonly List<KeyValuePair<float, Action>> timers = new List<KeyValuePair<float, Action>>();
         private static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+        private static readonly List<Object> destroying = new List<Object>();
 
         /// <summary>Exceptions thrown by messages and coroutines; the engine logs them and goes on.</summary>
         public static readonly List<Exception> Errors = new List<Exception>();
@@ -49,6 +50,17 @@ namespace UnityEngine
             foreach (Coroutine c in coroutines.ToList()) c.Step();
             coroutines.RemoveAll(c => c.done);
             foreach (MonoBehaviour b in now) if (live.ContainsKey(b) && b.isActiveAndEnabled) Send(b, "LateUpdate");
+            while (destroying.Count > 0)
+            {
+                Object o = destroying[0];
+                destroying.RemoveAt(0);
+                Object.DestroyImmediate(o);
+            }
+        }
+
+        internal static void DestroyAtEndOfFrame(Object obj)
+        {
+            if (!destroying.Contains(obj)) destroying.Add(obj);
         }
 
         public static void Frames(int count)
@@ -208,7 +220,13 @@ namespace UnityEngine
             lastFrame = Time.frameCount;
             while (true)
             {
-                if (stopped || owner == null) { done = true; return; }
+                if (stopped || owner == null)
+                {
+                    // Unlike the engine, a stopped routine is disposed, so its finally blocks run.
+                    foreach (IEnumerator e in stack) Engine.Guard(() => (e as IDisposable)?.Dispose());
+                    done = true;
+                    return;
+                }
                 if (waiting is WaitForSeconds && Time.time < until) return;
                 if (waiting is AsyncOperation && !((AsyncOperation)waiting).isDone) return;
                 if (waiting is Coroutine && !((Coroutine)waiting).done) return;

@@ -46,11 +46,12 @@ namespace UnityEngine
             return copy.GetComponent(original.GetType());
         }
 
+        /// <summary>As in the engine, the object goes at the end of the frame (after t seconds).</summary>
         public static void Destroy(Object obj, float t = 0)
         {
             if (obj == null) return;
             if (t > 0) { Engine.Later(t, () => Destroy(obj)); return; }
-            DestroyImmediate(obj);
+            Engine.DestroyAtEndOfFrame(obj);
         }
 
         public static void DestroyImmediate(Object obj)
@@ -136,6 +137,7 @@ namespace UnityEngine
                 if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
             Component c = (Component)Activator.CreateInstance(type);
             c.gameObject = this;
+            Prefab.SerializedDefaults(c);
             components.Add(c);
             return c;
         }

@@ -28,7 +28,7 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName)
         {
             foreach (GameObject go in GameObject.All.Where(g => g.transform.parent == null && !g.keep).ToList())
-                Object.Destroy(go);
+                Object.DestroyImmediate(go);
             active = new Scene { name = sceneName };
             if (sceneLoaded != null) sceneLoaded(active, LoadSceneMode.Single);
         }

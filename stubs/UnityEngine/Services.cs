@@ -110,8 +110,8 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float orthographicSize = 5;
-        public int pixelWidth = 1280;
-        public int pixelHeight = 720;
+        public int pixelWidth = 1080;
+        public int pixelHeight = 1920;
 
         public static Camera main { get { return GameObject.All.Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Camera>()).FirstOrDefault(c => c.enabled); } }
 
@@ -167,6 +167,11 @@ namespace UnityEngine
                 .OrderBy(c => c.transform.position.z)
                 .Select(c => new RaycastHit2D { collider = c }).ToArray();
         }
+    }
+
+    public static class Application
+    {
+        public static int targetFrameRate = -1;
     }
 
     /// <summary>No network here: every request ends at once with an error.</summary>

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 
 
 
@@ -18,8 +17,41 @@ public class OneArgEvent : UnityEvent<int>
 
 }
 
+/// <summary>
+/// A group of toggles of which one is on; onChange tells the index turned on.
+/// </summary>
+public class SuperToggleGroup : SuperUIBase
+{
+    public OneArgEvent onChange;
+    private int index = -1;
+
+    /// <summary>
+    /// Turns on the toggle at the index; onChange is raised only when the index changes.
+    /// </summary>
+    public int TurnOnByIndex
+    {
+        set
+        {
+            if (index == value)
+            {
+                return;
+            }
+            index = value;
+            onChange.Invoke(value);
+        }
+    }
+}
+
 namespace Assets.Scripts.SuperUI
 {
+    /// <summary>
+    /// An on/off switch.
+    /// </summary>
+    public class SuperTrigger : SuperUIBase
+    {
+        public bool IsOn;
+    }
+
     [Serializable]
     public class TriggerClickEvent : UnityEvent<bool>
     {
