@@ -30,14 +30,14 @@ public class MoveArgs
     /// </summary>
     public Action<object> callback;
 
-    public static MoveArgs CreateMoveArg(Transform transform, Transform target, float speed)
+    public static MoveArgs CreateMoveArg(Transform transform, Transform target, float moveSpeed)
     {
-        return new MoveArgs { transform = transform, target = target, speed = speed };
+        return new MoveArgs { transform = transform, target = target, speed = moveSpeed };
     }
 
-    public static MoveArgs CreateMoveArg(GameObject obj, GameObject target, float speed)
+    public static MoveArgs CreateMoveArg(GameObject obj, GameObject target, float moveSpeed)
     {
-        return CreateMoveArg(obj.transform, target.transform, speed);
+        return CreateMoveArg(obj.transform, target.transform, moveSpeed);
     }
 }
 

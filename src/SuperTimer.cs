@@ -171,7 +171,7 @@ public static class SuperTimer
         }
     }
 
-    public static IEnumerator WaitFrame(int count)
+    public static IEnumerator WaitFrame(int count = 1)
     {
         for (int i = 0; i < count; i++)
         {

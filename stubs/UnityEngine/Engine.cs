@@ -199,6 +199,13 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
+    public sealed class WaitUntil : YieldInstruction
+    {
+        internal readonly Func<bool> predicate;
+
+        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
+    }
+
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
@@ -230,6 +237,7 @@ namespace UnityEngine
                 if (waiting is WaitForSeconds && Time.time < until) return;
                 if (waiting is AsyncOperation && !((AsyncOperation)waiting).isDone) return;
                 if (waiting is Coroutine && !((Coroutine)waiting).done) return;
+                if (waiting is WaitUntil && !((WaitUntil)waiting).predicate()) return;
                 waiting = null;
                 IEnumerator top = stack.Peek();
                 bool more = false;
@@ -244,7 +252,7 @@ namespace UnityEngine
                 if (current is IEnumerator) { stack.Push((IEnumerator)current); continue; }
                 waiting = current;
                 if (current is WaitForSeconds) until = Time.time + ((WaitForSeconds)current).seconds;
-                if (current is AsyncOperation || current is Coroutine) continue;
+                if (current is AsyncOperation || current is Coroutine || current is WaitUntil) continue;
                 return;
             }
         }
