@@ -1,12 +1,5 @@
 using System.Text;
 
-public enum AiBehaviorType
-{
-    UseSkill,
-    Move,
-    Pass
-}
-
 /// <summary>
 /// One planned step, either a skill on a target, a move to a grid, or a pass.
 /// </summary>

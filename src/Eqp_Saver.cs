@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Account;
-using Bmob;
 using UnityEngine;
 
 /// <summary>

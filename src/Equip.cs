@@ -1,10 +1,7 @@
-using Bmob;
-using Bmob.Cql;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Account;
 
 /// <summary>
 /// An item built from its config plus its saver. Stats are recomputed from the saved rolls on every

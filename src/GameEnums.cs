@@ -17,7 +17,7 @@ public enum Alignment
 
 public enum Camp
 {
-    Monser,
+    Monster,
     Hero,
 }
 
@@ -46,7 +46,7 @@ public enum CoroutineStopMode
 
 public enum DamageType
 {
-    Any,
+    All,
     Physical,
     Magic,
     Chaos,

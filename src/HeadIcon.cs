@@ -28,9 +28,8 @@ public class HeadIcon : MonoBehaviour {
             return;
         }
         if (isCha is Monster) {
-            // Monsters in the Hero camp show green; Camp.None shows red; other camps show no
-            // border.
-            if (isCha.Camp == Camp.None) {
+            // Monsters in the Hero camp show green; those of the monster camp show red.
+            if (isCha.Camp == Camp.Monster) {
                 borderCircle_red.SetActive(true);
             }
             else if (isCha.Camp == Camp.Hero) {

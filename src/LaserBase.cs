@@ -1,4 +1,3 @@
-using HoloToolkit.Unity.InputModule;
 using UnityEngine;
 
 /// <summary>
@@ -9,7 +8,7 @@ public class LaserBase : FlyBase
 {
     protected ISearch sender;
     protected ISearch target;
-    Laser.Laser laser;
+    Laser laser;
     public LaserBase()
     {
 
@@ -27,7 +26,7 @@ public class LaserBase : FlyBase
         flyType = FlyType.Laser;
 
         SetFollow(target.GetTransform);
-        laser = GetComponent<Laser.Laser>();
+        laser = GetComponent<Laser>();
     }
 
     public void StartLaser()

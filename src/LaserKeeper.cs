@@ -1,4 +1,3 @@
-using HoloToolkit.Unity.InputModule;
 using UnityEngine;
 
 

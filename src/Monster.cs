@@ -262,7 +262,7 @@ public class Monster : Onto, ICharacter, ISuperTouchRecever, IRounder, ISearch {
             {
                 UnityEngine.Object.Destroy(this.facePos.GetChild(i).gameObject);
             }
-            SuperTool.SetParentAndZero(facePos, value.transform, isUI: true);
+            SuperTool.SetParentAndZero(facePos, value.transform, useBaseTransform: true);
             face = value;
         }
     }
@@ -337,7 +337,7 @@ public class Monster : Onto, ICharacter, ISuperTouchRecever, IRounder, ISearch {
         // after 0.2 s, and it is destroyed 5 s later.
         ClickLimit.AddLock(this);
         GameObject go = SuperResource.GetInstance(deathEffect);
-        SuperTool.SetParentAndZero(BlowGrid.GetTransform, go.transform, isUI: true);
+        SuperTool.SetParentAndZero(BlowGrid.GetTransform, go.transform, useBaseTransform: true);
         yield return SuperTimer.WaitTime(0.2f);
         BlowGrid.onto = null;
         gameObject.SetActive(false);

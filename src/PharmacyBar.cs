@@ -36,7 +36,7 @@ public class PharmacyBar : SingleGameObject<PharmacyBar>
         // Assumes an active hero exists; a null here throws on the property reads below.
         Hero hero = Hero.AllHeros.FirstOrDefault((h)=> { return h.Recorder.Active; });
 
-        if (p.config.role == PharmacyRole.HpNum)
+        if (p.config.role == PharmacyRole.Hp)
         {
             if (hero.GetProperty(GameProperty.nhp) == hero.GetProperty(GameProperty.hp))
             {

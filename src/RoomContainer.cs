@@ -254,7 +254,7 @@ public class RoomContainer
             GameObject monserGo = SuperResource.GetInstance("Monster");
             monserGo.name = allMonster[i].m_name.ToString();
             Monster monster = monserGo.GetComponent<Monster>();
-            monster.Init(allMonster[i], UnityEngine.Random.Range(Stage.taskConfig.enemy_lv[0], Stage.taskConfig.enemy_lv[1] + 1), aiIndex, Camp.Monser,null, monsterMulProperty);
+            monster.Init(allMonster[i], UnityEngine.Random.Range(Stage.taskConfig.enemy_lv[0], Stage.taskConfig.enemy_lv[1] + 1), aiIndex, Camp.Monster,null, monsterMulProperty);
             monster.BlowGrid = next;
             monster.RecoveryPostion();
 

@@ -1,8 +1,4 @@
-using SuperUI;
 using Assets.Scripts.SuperUI;
-using Effect;
-using FunctionButton;
-using Status;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -125,9 +121,9 @@ public class Stage : SingleGameObject<Stage>
 
         // Only units of the monster camp count toward a kill win; other units left in AllMonster
         // do not.
-        int count = Monster.AllMonster.Count((monster) => { return monster.Camp == Camp.Monser; });
+        int count = Monster.AllMonster.Count((monster) => { return monster.Camp == Camp.Monster; });
 
-        if (taskConfig.mission == Mission.Kill)
+        if (taskConfig.mission == Mission.ClearEnemy)
         {
             // Win can refuse while reinforcement rounds are still due; the check then falls
             // through to the loss checks.
