@@ -3,12 +3,19 @@ using System.Collections.Generic;
 using System.Linq;
 
 /// <summary>
+/// The elements of a config array, as SuperConfig fills them: a value or a nested List&lt;object&gt;.
+/// </summary>
+public abstract class SuperArray
+{
+    // 元素：值 或者 List<object>
+    internal readonly List<object> items = new List<object>();
+}
+
+/// <summary>
 /// 配置中的数组，最多三层嵌套。An element is a value or a nested array; indexes pick a nested array.
 /// </summary>
-public class SuperArrayValue<T> : IEnumerable<T>
+public class SuperArrayValue<T> : SuperArray, IEnumerable<T>
 {
-    // 元素：T 或者 List<object>
-    internal readonly List<object> items = new List<object>();
 
     private List<object> Node(int[] path)
     {

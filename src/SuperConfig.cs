@@ -102,20 +102,18 @@ public static class SuperConfig
             {
                 joins.Add(() => p.SetValue(data, value == null ? null : Find(ft, value, true)));
             }
-            else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(SuperArrayObj<>))
+            else if (typeof(SuperArray).IsAssignableFrom(ft))
             {
-                object array = Activator.CreateInstance(ft);
-                var items = (List<object>)ft.GetField("items", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(array);
+                var array = (SuperArray)Activator.CreateInstance(ft);
                 Type element = ft.GetGenericArguments()[0];
-                joins.Add(() => Fill(items, value, v => Find(element, v, true)));
-                p.SetValue(data, array);
-            }
-            else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(SuperArrayValue<>))
-            {
-                object array = Activator.CreateInstance(ft);
-                var items = (List<object>)ft.GetField("items", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(array);
-                Type element = ft.GetGenericArguments()[0];
-                Fill(items, value, v => Value(element, v));
+                if (element.IsSubclassOf(typeof(ConfigDataBase)))
+                {
+                    joins.Add(() => Fill(array.items, value, v => Find(element, v, true)));
+                }
+                else
+                {
+                    Fill(array.items, value, v => Value(element, v));
+                }
                 p.SetValue(data, array);
             }
             else

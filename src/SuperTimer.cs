@@ -44,13 +44,18 @@ public static class SuperTimer
     {
         get
         {
-            if (helper == null)
-            {
-                // 助手游戏对象
-                helper = new GameObject("SuperTimerHelper").AddComponent<SuperTimerHelper>();
-                UnityEngine.Object.DontDestroyOnLoad(helper);
-            }
+            CreateHelper();
             return helper;
+        }
+    }
+
+    // 助手游戏对象，首次使用时创建
+    private static void CreateHelper()
+    {
+        if (helper == null)
+        {
+            helper = new GameObject("SuperTimerHelper").AddComponent<SuperTimerHelper>();
+            UnityEngine.Object.DontDestroyOnLoad(helper);
         }
     }
 
@@ -256,8 +261,8 @@ public static class SuperTimer
     public static void RegisterFrameFunction(Func<object, bool> function, object arg)
     {
         frameFunctions.Add(new XY<Func<object, bool>, object>(function, arg));
-        // The helper calls the frame functions; it is made on first use.
-        Helper.enabled = true;
+        // The helper calls the frame functions.
+        CreateHelper();
     }
 
     /// <summary>

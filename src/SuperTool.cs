@@ -181,7 +181,7 @@ public static class SuperTool
             return false;
         }
         UnityEngine.Object target = call.Target as UnityEngine.Object;
-        return ReferenceEquals(target, null) ? true : target != null;
+        return ReferenceEquals(target, null) || target != null;
     }
 
     /// <summary>
