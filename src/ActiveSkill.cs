@@ -162,7 +162,7 @@ public class ActiveSkill : IActiveSkill
     {
         get
         {
-            if (config.target_select == SkillTargetSelect.Other)
+            if (config.target_select == SkillTargetSelect.Help)
             {
                 return 1;
             }
@@ -379,7 +379,7 @@ public class ActiveSkill : IActiveSkill
             search.unitType = 1;
             search.canSee = 1;
         }
-        else if (config.target_select == SkillTargetSelect.Enemy || config.target_select == SkillTargetSelect.Other)
+        else if (config.target_select == SkillTargetSelect.Enemy || config.target_select == SkillTargetSelect.Help)
         {
             search.unitType = 2;
             search.canSee = 1;
@@ -395,7 +395,7 @@ public class ActiveSkill : IActiveSkill
                         return false;
                     }
                 }
-                else if (config.target_select == SkillTargetSelect.Other)
+                else if (config.target_select == SkillTargetSelect.Help)
                 {
                     if (ch.Camp != user.Camp)
                     {
@@ -1052,7 +1052,7 @@ public class ActiveSkill : IActiveSkill
     {
         get
         {
-            return user.StatesContainer.Aggregate(config.action_cost, (current, state) => state.ActionValuePipe(current));
+            return user.StatesContainer.Aggregate((float)config.action_cost, (current, state) => state.ActionValuePipe(current));
         }
     }
 
@@ -1060,7 +1060,7 @@ public class ActiveSkill : IActiveSkill
     {
         get
         {
-            return user.StatesContainer.Aggregate(config.mana_cost, (current, state) => state.ManaPipe(current));
+            return user.StatesContainer.Aggregate((float)config.mana_cost, (current, state) => state.ManaPipe(current));
         }
     }
 

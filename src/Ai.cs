@@ -259,8 +259,8 @@ public class Ai
                 return;
             //探测攻击
             var search = new UnitSearch(blowCharacter) { carry = new[] { 0, config.alert_range + (forceWake ? 50 : 0) } };
-            // A hero standing on a grid with Mode none searches with canSee set to 1.
-            var see = blowCharacter.Camp == Camp.Hero && boCharacter.BlowGrid.Mode == GridMode.none;
+            // A hero standing on a hidden grid searches with canSee set to 1.
+            var see = blowCharacter.Camp == Camp.Hero && boCharacter.BlowGrid.Mode == Grid_Mode.Hide;
             search.canSee = see ? (byte)1 : (byte)0;
             search.unitType = UnitType.All;
             search.checkFunc = search1 =>
@@ -283,7 +283,7 @@ public class Ai
 
         var monster = onto as Monster;
         // Inactive monsters do not wake other monster AIs.
-        if (monster != null && !monster.ai.Active && blowCharacter.Camp == Camp.Monster && onto.Camp == Camp.Monster)
+        if (monster != null && !monster.ai.Active && blowCharacter.Camp == Camp.Monster && boCharacter.Camp == Camp.Monster)
             return;
 
         //------------------------------------如果是不关注的类型-------------
@@ -311,7 +311,7 @@ public class Ai
                             continue;
                         ai.Active = true;
                         //检查当前已经警戒的目标 同时警戒该小队
-                        ai.OnCharacterMove(ai.blowCharacter);
+                        ai.OnCharacterMove((Onto)ai.blowCharacter);
                         ai.AddUnit(boCharacter);
 
                     }
@@ -361,7 +361,7 @@ public class Ai
             return;
         forceWake = true;
         Active = true;
-        OnCharacterMove(blowCharacter);
+        OnCharacterMove((Onto)blowCharacter);
         foreach (var ai in allAi)
         {
             if (ai == this)
@@ -370,7 +370,7 @@ public class Ai
             {
                 ai.forceWake = true;
                 ai.Active = true;
-                ai.OnCharacterMove(ai.blowCharacter);
+                ai.OnCharacterMove((Onto)ai.blowCharacter);
 
             }
             
@@ -607,8 +607,8 @@ public class Ai
                 continue;
             }
 
-            // Heroes skip targets on grids with Mode none.
-            if (blowCharacter.Camp == Camp.Hero && unitList[i].target.BlowGrid.Mode == GridMode.none)
+            // Heroes skip targets on hidden grids.
+            if (blowCharacter.Camp == Camp.Hero && unitList[i].target.BlowGrid.Mode == Grid_Mode.Hide)
             {
                 //战争迷雾
                 continue;

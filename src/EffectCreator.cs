@@ -209,7 +209,7 @@ public class EffectCreator
         }
         else
         {
-            string layer = cha.BlowGrid.Mode == GridMode.black ? LayerNormal : LayerHigh;
+            string layer = cha.BlowGrid.Mode == Grid_Mode.Hide ? LayerNormal : LayerHigh;
 
             foreach (var s in srs)//修改子弹效果的层
             {

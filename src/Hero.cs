@@ -326,7 +326,7 @@ public class Hero : Onto, ICharacter, ISuperTouchRecever, IRounder, ISearch
         }
         // Taking real damage reveals the attacker's grid if it was still hidden.
         if (dmg.damage > 0) {
-            if (dmg.source.BlowGrid.Mode == Grid_Mode.Default) {
+            if (dmg.source.BlowGrid.Mode == Grid_Mode.Hide) {
                 dmg.source.BlowGrid.Mode = Grid_Mode.Show;
             }
         }
@@ -687,11 +687,10 @@ public class Hero : Onto, ICharacter, ISuperTouchRecever, IRounder, ISearch
 
     protected override void OnSetGrid(MapGrid grid)
     {
-        // Grids within vision range of the new grid are revealed, but only those still in Default
-        // mode.
+        // Grids within vision range of the new grid that are still hidden are revealed.
         var list = grid.GetDistance(new int[] { 0, (int)GetProperty(GameProperty.vision, true) });
         foreach (var temp in list) {
-            if (temp.Mode == Grid_Mode.Default) {
+            if (temp.Mode == Grid_Mode.Hide) {
                 temp.Mode = Grid_Mode.Show;
             }
         }

@@ -407,13 +407,13 @@ public class HeroData
         foreach (var equip in equips)
         {
             if (equip == null) continue;
-            for (int i = 0; i < equip.saver.affixIndex.Length; i++)
+            for (int i = 0; i < equip.saver.affixIndex.Count; i++)
             {
                 var affixIndex = equip.saver.affixIndex[i];
-                // Affix indices outside the config's affix list are skipped. The 无 entry adds
+                // Affix indices outside the config's affix list are skipped. The None entry adds
                 // nothing.
                 if (affixIndex >= equip.config.eqp_affix.Count()) continue;
-                if (equip.config.eqp_affix[affixIndex] == EqpAffix.无) continue;
+                if (equip.config.eqp_affix[affixIndex] == EqpAffix.None) continue;
                 if (equip.config.eqp_affix[affixIndex] == EqpAffix.Stun)
                 {
                     stunRate += equip.config.arg_float[affixIndex] ;

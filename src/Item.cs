@@ -106,7 +106,7 @@ public class Item
 
     private void Init(bool best)
     {
-        if ( config.type == ItemType.装备 )
+        if ( config.type == ItemType.Vitamin )
         {
             //随机数值
             saver.randomIndex = UnityEngine.Random.Range(0, config.arg_property.Count());

@@ -2,12 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public enum Grid_Mode
-{
-    Hide,
-    Show,
-}
-
 /// <summary>
 /// One tile of a room grid; its AStarNode edges are wired by RoomContainer.CreatRoom, and it
 /// forwards clicks and drags to the Stage.
@@ -219,7 +213,7 @@ public class MapGrid : MonoBehaviour, ISearch, ISuperTouchRecever
     /// range is {min, max} Manhattan distance, both inclusive; for example {1,2} leaves out this
     /// tile and keeps the tiles one or two steps away.
     /// </summary>
-    public List<MapGrid> GetDistance(int[] range)
+    public List<MapGrid> GetDistance(params int[] range)
     {
         // GetRange returns the whole square, so the corners beyond range[1] in Manhattan distance
         // are filtered out below.

@@ -102,7 +102,7 @@ public class Organs : MonoBehaviour
             GameObject eff = SuperResource.GetInstance(config.effect);
             SuperTool.SetParentAndZero(blowGrid.GetTransform, eff.transform);
         }
-        if (config.organs_action == OrgansActionType.RPN)
+        if (config.organs_action == OrgansAction.Explode)
         {
             var targets = FindTarget<ICharacter>();
             RPN rpn = new RPN(config.arg_rpn.ToArray(0));
@@ -138,12 +138,12 @@ public class Organs : MonoBehaviour
 
         if (config.sensor == Sensor.Character)
         {
-            unitSearch.unitType = UnitType.Hero | UnitType.Monster;
+            unitSearch.unitType = UnitType.All;
         }
         else if (config.sensor == Sensor.Hero)
         {
             // Both unit types are searched; the check function then keeps only heroes.
-            unitSearch.unitType = UnitType.Hero | UnitType.Monster;
+            unitSearch.unitType = UnitType.All;
             unitSearch.checkFunc = (ISearch search) =>
             {
                 return search is Hero;
@@ -151,7 +151,7 @@ public class Organs : MonoBehaviour
         }
         else if (config.sensor == Sensor.Enemy)
         {
-            unitSearch.unitType = UnitType.Hero | UnitType.Monster;
+            unitSearch.unitType = UnitType.All;
             unitSearch.checkFunc = (ISearch search) =>
             {
                 ICharacter cha = search as ICharacter;

@@ -374,7 +374,7 @@ public class State
   {
     Property pro = new Property();
     if (!Active) return pro;
-    if (config.state_effect == StateEffect.RPN_STATE)
+    if (config.state_effect == StateEffect.PropertyInc)
     {
       for (int i = 0; i < config.arg_rpn.Count(); i++)
       {
@@ -404,7 +404,7 @@ public class State
     // 改变目标生命值
     if (config.state_effect == StateEffect.Faith)
     {
-      if (pro == GameProperty.nhp && incValue > 0)
+      if (pro == GameProperty.nhp.ToString() && incValue > 0)
       {
         QuickAnima();
         incValue *= 1 + config.arg_float[0];

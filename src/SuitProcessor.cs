@@ -237,7 +237,7 @@ public class SuitInfrom
             for ( int i = 0; i < activeEquips.Count; i++ )
             {
                 if ( i >= suitConfig.suit_affix.Count() ) break;
-                if ( suitConfig.suit_affix[i] != EqpAffix.null_affix )
+                if ( suitConfig.suit_affix[i] != EqpAffix.None )
                     list.Add(i);
             }
 
@@ -256,7 +256,7 @@ public class SuitInfrom
             // Starts where the active range ends, so the two lists never overlap.
             for ( int i = activeEquips.Count; i < suitConfig.suit_affix.Count(); i++ )
             {
-                if ( suitConfig.suit_affix[i] != EqpAffix.null_affix )
+                if ( suitConfig.suit_affix[i] != EqpAffix.None )
                     list.Add(i);
             }
 
