@@ -172,9 +172,10 @@ public static class SuperConfig
     /// </summary>
     internal static ConfigDataBase Find(Type type, JsonData value, bool abso)
     {
-        return value.IsString ? Find(type, (string)value, abso) : Find(type, Convert.ToUInt64(value.IsLong ? (long)value : (int)value), abso);
+        return Find(type, value.IsString ? (object)(string)value : Convert.ToUInt64(value.IsLong ? (long)value : (int)value), abso);
     }
 
+    // Named apart from Find(JsonData): LitJson turns a string into JsonData on its own.
     internal static ConfigDataBase Find(Type type, object idOrKey, bool abso)
     {
         List<ConfigDataBase> list;
@@ -192,6 +193,6 @@ public static class SuperConfig
 
     public static T GetData<T>(string key, bool abso = true) where T : ConfigDataBase
     {
-        return (T)Find(typeof(T), key, abso);
+        return (T)Find(typeof(T), (object)key, abso);
     }
 }

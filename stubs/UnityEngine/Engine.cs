@@ -154,21 +154,23 @@ namespace UnityEngine
 
         internal static void Send(MonoBehaviour b, string message, params object[] args)
         {
-            MethodInfo m = Find(b.GetType(), message);
+            MethodInfo m = Find(b.GetType(), message, args.Length);
             if (m == null) return;
             object result = null;
-            Guard(() => result = m.Invoke(b, m.GetParameters().Length == 0 ? null : args));
+            Guard(() => result = m.Invoke(b, args.Length == 0 ? null : args));
             // A message written as IEnumerator (Start, for one) runs as a coroutine, as in the engine.
             if (result is IEnumerator && b != null) b.StartCoroutine((IEnumerator)result);
         }
 
-        private static MethodInfo Find(Type type, string message)
+        // A message takes its own parameters only (an Update(a, b, c) is not the Update message).
+        private static MethodInfo Find(Type type, string message, int parameters)
         {
             string key = type.FullName + ":" + message;
             MethodInfo m;
             if (methods.TryGetValue(key, out m)) return m;
             for (Type t = type; m == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-                m = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                    .FirstOrDefault(x => x.Name == message && x.GetParameters().Length == parameters);
             methods[key] = m;
             return m;
         }

@@ -1,0 +1,40 @@
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace DungeonChess.Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void TheTapRunsTheStartPathToTheLicenceRefusal()
+        {
+            UnityAction<Scene, LoadSceneMode> build = (s, m) =>
+            {
+                if (s.name == "start")
+                {
+                    StartSceneHost.Build();
+                }
+            };
+            SceneManager.sceneLoaded += build;
+            SceneManager.LoadScene("start");
+            Engine.Frames(2);
+            Assert.Equal("1.0@1", StartSceneHost.VersionText());
+
+            Object.FindObjectOfType<StartScene>().OnClick();
+            for (int i = 0; i < 600 && StartSceneHost.TipText() == null; i++)
+            {
+                Engine.Frame();
+            }
+            SceneManager.sceneLoaded -= build;
+
+            // Config, resources and the local-clock fallback ran; login and activation were refused.
+            Assert.True(SuperConfig.IsDone);
+            Assert.True(SuperResource.IsDone);
+            Assert.True(SuperTimer.IsSetDate);
+            Assert.Equal("start", SceneManager.GetActiveScene().name);
+            Assert.Equal("此版本未激活或激活数已满", StartSceneHost.TipText());
+        }
+    }
+}
