@@ -38,7 +38,7 @@ public abstract class ConfigDataBase
 
     public static bool Exists<T>(string key) where T : ConfigDataBase
     {
-        return SuperConfig.Find(typeof(T), (object)key, false) != null;
+        return SuperConfig.Find(typeof(T), key, false) != null;
     }
 
     /// <summary>

@@ -100,7 +100,7 @@ public static class SuperConfig
             Type ft = p.PropertyType;
             if (ft.IsSubclassOf(typeof(ConfigDataBase)))
             {
-                joins.Add(() => p.SetValue(data, value == null ? null : Find(ft, value, true)));
+                joins.Add(() => p.SetValue(data, value == null ? null : FindRef(ft, value, true)));
             }
             else if (typeof(SuperArray).IsAssignableFrom(ft))
             {
@@ -108,7 +108,7 @@ public static class SuperConfig
                 Type element = ft.GetGenericArguments()[0];
                 if (element.IsSubclassOf(typeof(ConfigDataBase)))
                 {
-                    joins.Add(() => Fill(array.items, value, v => Find(element, v, true)));
+                    joins.Add(() => Fill(array.items, value, v => FindRef(element, v, true)));
                 }
                 else
                 {
@@ -170,12 +170,11 @@ public static class SuperConfig
     /// <summary>
     /// The row of type named by value: a key (text) or an id (number).
     /// </summary>
-    internal static ConfigDataBase Find(Type type, JsonData value, bool abso)
+    private static ConfigDataBase FindRef(Type type, JsonData value, bool abso)
     {
         return Find(type, value.IsString ? (object)(string)value : Convert.ToUInt64(value.IsLong ? (long)value : (int)value), abso);
     }
 
-    // Named apart from Find(JsonData): LitJson turns a string into JsonData on its own.
     internal static ConfigDataBase Find(Type type, object idOrKey, bool abso)
     {
         List<ConfigDataBase> list;
@@ -193,6 +192,6 @@ public static class SuperConfig
 
     public static T GetData<T>(string key, bool abso = true) where T : ConfigDataBase
     {
-        return (T)Find(typeof(T), (object)key, abso);
+        return (T)Find(typeof(T), key, abso);
     }
 }

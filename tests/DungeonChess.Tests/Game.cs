@@ -1,0 +1,20 @@
+namespace DungeonChess.Tests
+{
+    /// <summary>
+    /// Loads the config and the prefabs once, as GameStateManager.Switch does at the start.
+    /// </summary>
+    public static class Game
+    {
+        public static void Ready()
+        {
+            if (!SuperConfig.IsDone)
+            {
+                SuperConfig.LoadAsync(null);
+            }
+            if (!SuperResource.IsDone)
+            {
+                SuperResource.LoadAsync();
+            }
+        }
+    }
+}
