@@ -25,7 +25,7 @@ public static class DataWare
 
     static DataWare()
     {
-        SaveData = SaveLocal.Load<Global_Save>(SaveKey);
+        SaveData = SaveLocal.Load<Global_Save>(SaveKey, false);
         if (SaveData == null)
         {
             SaveData = new Global_Save();

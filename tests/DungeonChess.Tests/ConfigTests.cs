@@ -54,6 +54,17 @@ namespace DungeonChess.Tests
         }
 
         [Fact]
+        public void TheSuccessRateFallsBackToTheEdgeRows()
+        {
+            var hero = HeroData.Creat(ConfigDataBase.GetData<HeroConfig>("圣骑士"));
+            hero.actProperty[GameProperty.lv] = 5;
+            var task = ConfigDataBase.GetData<TaskConfig>("墓穴清扫");
+            // No clears (0.1) and the first board's star gap of 0 (0.1) have rows; the level gap
+            // of 4 has none and takes the last row (0.3); the sum is shared by max_hero 2.
+            Assert.Equal(0.25f, AppointedRateConfig.GetRate(new System.Collections.Generic.List<HeroData> { hero }, task, 0), 3);
+        }
+
+        [Fact]
         public void HelpersReadTheirRows()
         {
             Assert.Equal(new Color(1, 0, 0, 1), ColorConfig.GetColor("red"));

@@ -5,6 +5,12 @@ namespace DungeonChess.Tests
     /// </summary>
     public static class Game
     {
+        // Each test run starts as a first run of the game: no save.
+        static Game()
+        {
+            UnityEngine.PlayerPrefs.DeleteAll();
+        }
+
         public static void Ready()
         {
             if (!SuperConfig.IsDone)
