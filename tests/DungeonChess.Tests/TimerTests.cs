@@ -114,3 +114,29 @@ namespace DungeonChess.Tests
         }
     }
 }
+
+namespace DungeonChess.Tests
+{
+    public class EnergyTests
+    {
+        [Fact]
+        public void EnergyRefillsByWorldTimeAndBanksTheRemainder()
+        {
+            Game.Ready();
+            SuperTimer.SynWorldTime(new DateTime(2021, 5, 1, 8, 0, 0));
+            // 圣骑士: energy 3, one point every 5 minutes.
+            var hero = HeroData.Creat(ConfigDataBase.GetData<HeroConfig>("圣骑士"));
+            hero.actProperty[GameProperty.nenergy] = 1;
+            hero.saver.recordTime = SuperTimer.Now.AddSeconds(-760);
+            hero.CheckEnergy();
+            Assert.Equal(3, hero.actProperty[GameProperty.nenergy]);
+            Assert.Equal(160, SuperTimer.TimePass(hero.saver.recordTime, 0), 1);
+
+            hero.actProperty[GameProperty.nenergy] = 0;
+            hero.saver.recordTime = SuperTimer.Now.AddMinutes(-20);
+            hero.CheckEnergy();
+            Assert.Equal(3, hero.actProperty[GameProperty.nenergy]);
+            Assert.Equal(0, SuperTimer.TimePass(hero.saver.recordTime, 0), 1);
+        }
+    }
+}
