@@ -1,3 +1,11 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using cn.bmob.api;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.SceneManagement;
+
 namespace DungeonChess.Tests
 {
     /// <summary>
@@ -21,6 +29,66 @@ namespace DungeonChess.Tests
             {
                 SuperResource.LoadAsync();
             }
+            if (SingleGameObject<GameManager>.Instance == null)
+            {
+                // The start scene's GameManager, kept across scenes, with its inspector values.
+                var gm = new GameObject("GameManager");
+                gm.SetActive(false);
+                gm.AddComponent<BmobUnity>();
+                var manager = gm.AddComponent<GameManager>();
+                manager.keyVersion = "1.0";
+                manager.money = 1000;
+                manager.saveIndex = 1;
+                gm.SetActive(true);
+            }
+        }
+
+        /// <summary>
+        /// Loads a scene as the engine would, with the objects of its description (Scenes/NAME.scene).
+        /// </summary>
+        public static void Load(string scene, Action loaded = null)
+        {
+            Ready();
+            UnityAction<Scene, LoadSceneMode> build = (s, m) =>
+            {
+                UnityEngine.Object.Instantiate(Prefab.FromFile(Path.Combine(AppContext.BaseDirectory, "Scenes", scene + ".scene")));
+                if (loaded != null)
+                {
+                    loaded();
+                }
+            };
+            SceneManager.sceneLoaded += build;
+            SceneManager.LoadScene(scene);
+            SceneManager.sceneLoaded -= build;
+            Engine.Frames(2);
+        }
+
+        /// <summary>
+        /// The battlefield as Home_Expedition.GameInit opens it: the heroes of the data and the task's room.
+        /// </summary>
+        public static List<Hero> Battle(params string[] heroKeys)
+        {
+            // A battle still open ends the way the player leaves one, so this one starts clean.
+            if (Stage.Instance != null && Stage.roomContainer != null)
+            {
+                Stage.Cheating_Lost(false);
+            }
+            var heros = new List<Hero>();
+            Load("battlefield", () =>
+            {
+                foreach (var key in heroKeys)
+                {
+                    var data = HeroData.Creat(ConfigDataBase.GetData<HeroConfig>(key));
+                    data.actProperty[GameProperty.lv] = 1;
+                    data.AddSkill(data.config.default_skill);
+                    data.PrepareExpediton();
+                    Hero h = SuperResource.GetInstance("Hero").GetComponent<Hero>();
+                    h.Init(data);
+                    heros.Add(h);
+                }
+                Stage.Instance.CreatRoom(new Task_Saver { taskId = 1 }, heros);
+            });
+            return heros;
         }
     }
 }
