@@ -149,14 +149,14 @@ public class HeroData
         InitSkill();
         AddSkill(config.normal_active_skill.key);
 
-        // sp ends as the index of the first get_sp_level entry above the current level. If none is
-        // above, it ends as the last index. An empty table leaves it 0.
+        // sp ends as the number of get_sp_level entries at or below the current level (the table is
+        // ascending). An empty table leaves it 0.
         var sp = 0;
         for (var i = 0; i < ParameterConfig.Data.get_sp_level.Count(); i++)
         {
-            sp = i;
             if (actProperty[GameProperty.lv] < ParameterConfig.Data.get_sp_level[i])
                 break;
+            sp = i + 1;
         }
         saver.skillPoint = sp;
         saver.Save();

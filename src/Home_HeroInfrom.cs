@@ -281,7 +281,7 @@ public class Home_HeroInfrom : SingleGameObject<Home_HeroInfrom>
                         // the "level full" tip.
                         if (find.next_active_skill != null)
                         {
-                            SkillUpgrade(find.key);
+                            SkillUpgrade(find.key, find.next_active_skill.key);
                         }
                         else
                         {
@@ -323,7 +323,7 @@ public class Home_HeroInfrom : SingleGameObject<Home_HeroInfrom>
 
                         if (find.next_passive_skill != null)
                         {
-                            SkillUpgrade(find.key);
+                            SkillUpgrade(find.key, find.next_passive_skill.key);
                         }
                         else
                         {
@@ -365,7 +365,7 @@ public class Home_HeroInfrom : SingleGameObject<Home_HeroInfrom>
 
                         if (find.next_summon_skill != null)
                         {
-                            SkillUpgrade(find.key);
+                            SkillUpgrade(find.key, find.next_summon_skill.key);
                         }
                         else
                         {
@@ -442,7 +442,7 @@ public class Home_HeroInfrom : SingleGameObject<Home_HeroInfrom>
             dataHero.Save();
         });
     }
-    private void SkillUpgrade(string skillName)
+    private void SkillUpgrade(string skillName, string nextSkillName)
     {
         if (dataHero.saver.skillPoint <= 0)
         {
@@ -453,10 +453,9 @@ public class Home_HeroInfrom : SingleGameObject<Home_HeroInfrom>
         message = message.Replace("<skill>", skillName);
         MsgBox.Instance.SetContent(message, () =>
         {
-            // Upgrading removes the current tier and adds the skill by the same key; spends one
-            // point.
+            // Upgrading replaces the current tier with the next one; spends one point.
             dataHero.RemoveSkill(skillName);
-            dataHero.AddSkill(skillName);
+            dataHero.AddSkill(nextSkillName);
             dataHero.saver.skillPoint--;
             SkillFresh(dataHero);
             dataHero.Save();

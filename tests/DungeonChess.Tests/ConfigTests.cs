@@ -21,7 +21,7 @@ namespace DungeonChess.Tests
             var monsters = ConfigDataBase.GetData<MonsterGroupConfig>("骷髅组").GetMonsters();
             Assert.Equal(2, monsters.Count);
             Assert.All(monsters, m => Assert.Same(ConfigDataBase.GetData<MonsterConfig>("骷髅"), m));
-            Assert.Equal(3, ConfigDataBase.GetData<ItemConfig>("维生素A1").arg_int_between[1, 0, 1]);
+            Assert.Equal(3, ConfigDataBase.GetData<ItemConfig>("维生素A1").arg_int_between[0, 1, 1]);
         }
 
         [Fact]

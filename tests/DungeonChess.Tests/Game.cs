@@ -64,6 +64,16 @@ namespace DungeonChess.Tests
         }
 
         /// <summary>
+        /// The home scene after a first run's new game (DataWare.InitData), as the start leaves it.
+        /// </summary>
+        public static void Home()
+        {
+            Ready();
+            DataWare.InitData();
+            Load("home");
+        }
+
+        /// <summary>
         /// The battlefield as Home_Expedition.GameInit opens it: the heroes of the data and the task's room.
         /// </summary>
         public static List<Hero> Battle(params string[] heroKeys)

@@ -1,0 +1,154 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace DungeonChess.Tests
+{
+    public class HomeTests
+    {
+        private static HeroData Paladin
+        {
+            get { return DataWare.heroDatas.First(h => h.config.key == "圣骑士"); }
+        }
+
+        [Fact]
+        public void MoneyShowsWithTheBudgetAndOnePageIsShownAtATime()
+        {
+            Game.Home();
+            var home = HomeManager.Instance;
+            home.budget = 5;
+            home.Switch(5);
+            Engine.Frame();
+            Assert.Equal((DataWare.Money + 5).ToString(), home.money.text);
+            Assert.True(Warehouse.Instance.gameObject.activeSelf);
+            Assert.Equal(1, home.uiPart.Count(p => p.gameObject.activeSelf));
+            home.budget = 0;
+        }
+
+        [Fact]
+        public void TheHeroListShowsOwnedHeroesByLevelAndOthersLocked()
+        {
+            Game.Home();
+            HomeManager.Instance.Switch(1);
+            Engine.Frame();
+            var entries = Home_AllHero.Instance.GetComponentsInChildren<Home_PerHero>();
+            Assert.Equal(ConfigDataBase.GetDataList<HeroConfig>().Count, entries.Length);
+            Assert.Contains(entries, e => e.lv.text == "lv" + Paladin.actProperty[GameProperty.lv]);
+            Assert.Contains(entries, e => e.lv.text == "text_heroLock");
+        }
+
+        [Fact]
+        public void HeroDetailListsTheSkillTreeAndPoints()
+        {
+            Game.Home();
+            HomeManager.Instance.ShowHeroInform(Paladin);
+            Engine.Frames(3);
+            Assert.Equal(2, HomeManager.Instance.page);
+            var informs = Home_HeroInfrom.Instance.skillInformPos.GetComponentsInChildren<SkillInform>();
+            // 斩击 and 圣光 (active) and 坚韧 (passive)
+            Assert.Equal(3, informs.Length);
+            Assert.StartsWith("text_skillPoint: ", Home_HeroInfrom.Instance.skillPoint.text);
+        }
+
+        [Fact]
+        public void UnlockingAHeroChargesItsPriceAndOwnsIt()
+        {
+            Game.Home();
+            var ranger = ConfigDataBase.GetData<HeroConfig>("游侠");
+            if (DataWare.heroDatas.Any(h => h.config == ranger))
+            {
+                return;
+            }
+            int money = DataWare.Money;
+            int price = ParameterConfig.Data.hero_active_cost[DataWare.heroDatas.Count];
+            HomeManager.Instance.ShowHeroInform(ranger);
+            Engine.Frames(2);
+            Home_HeroInfrom.Instance.OnActive();
+            Assert.Equal(money - price, DataWare.Money);
+            var owned = DataWare.heroDatas.Single(h => h.config == ranger);
+            Assert.Equal(1, owned.actProperty[GameProperty.lv]);
+            Assert.Equal(1, owned.saver.skillPoint);
+        }
+
+        [Fact]
+        public void UpgradingASkillLearnsItsNextTierForOnePoint()
+        {
+            Game.Home();
+            var hero = Paladin;
+            hero.saver.skillPoint = 1;
+            HomeManager.Instance.ShowHeroInform(hero);
+            Engine.Frames(3);
+            var slash = Home_HeroInfrom.Instance.skillInformPos.GetComponentsInChildren<SkillInform>().First();
+            slash.OnClick();
+            MsgBox.Instance.Ok();
+            Engine.Frames(3);
+            Assert.Contains(ConfigDataBase.GetData<ActiveSkillConfig>("斩击2"), hero.activeSkills);
+            Assert.DoesNotContain(ConfigDataBase.GetData<ActiveSkillConfig>("斩击"), hero.activeSkills);
+            Assert.Equal(0, hero.saver.skillPoint);
+        }
+
+        [Fact]
+        public void LearningASkillSpendsAPointAndAResetGivesOnePointPerReachedLevel()
+        {
+            Game.Home();
+            var hero = Paladin;
+            hero.saver.skillPoint = 1;
+            HomeManager.Instance.ShowHeroInform(hero);
+            Engine.Frames(3);
+            var toughness = Home_HeroInfrom.Instance.skillInformPos.GetComponentsInChildren<SkillInform>().Last();
+            toughness.OnClick();
+            MsgBox.Instance.Ok();
+            Engine.Frames(3);
+            Assert.Contains(ConfigDataBase.GetData<PassiveSkillConfig>("坚韧"), hero.passiveSkills);
+            Assert.Equal(0, hero.saver.skillPoint);
+
+            // get_sp_level is 1, 3, 5, 7, 9: a level 9 hero has reached all five.
+            hero.actProperty[GameProperty.lv] = 9;
+            Home_HeroInfrom.Instance.SkillReset();
+            Assert.Equal(5, hero.saver.skillPoint);
+            Assert.Empty(hero.passiveSkills);
+            hero.actProperty[GameProperty.lv] = 1;
+            Home_HeroInfrom.Instance.SkillReset();
+            Assert.Equal(1, hero.saver.skillPoint);
+        }
+
+        [Fact]
+        public void APaidRebuildTakesTheHeroBackToLevelOne()
+        {
+            Game.Home();
+            var hero = Paladin;
+            hero.actProperty[GameProperty.lv] = 2;
+            HomeManager.Instance.ShowHeroInform(hero);
+            Engine.Frames(3);
+            int money = DataWare.Money;
+            Home_HeroInfrom.Instance.OnClickRebuilt();
+            MsgBox.Instance.Ok();
+            Engine.Frames(3);
+            Assert.Equal(money - ParameterConfig.Data.rebuilt_cost[2], DataWare.Money);
+            Assert.Equal(1, hero.actProperty[GameProperty.lv]);
+        }
+
+        [Fact]
+        public void LevellingUpAbsorbsTheStonesSocketedFromTheWarehouse()
+        {
+            Game.Home();
+            var hero = Paladin;
+            var stone = Item.Creat(ConfigDataBase.GetData<ItemConfig>("维生素A1"));
+            HomeManager.Instance.ShowHeroInform(hero);
+            Engine.Frames(3);
+            float hp = hero.actProperty[GameProperty.hp];
+            Home_HeroInfrom.Instance.stones[0].OnClick();
+            Home_ItemSelect.Instance.itemPos.GetComponentsInChildren<ItemGoWithInfrom>().Last().OnClick();
+            Engine.Frames(2);
+            Assert.Same(stone, hero.stones[0]);
+            Assert.DoesNotContain(stone, DataWare.items);
+            Assert.True(hero.actProperty[GameProperty.hp] > hp);
+
+            float lv = hero.actProperty[GameProperty.lv];
+            Home_HeroInfrom.Instance.HeroUpdateClick();
+            Assert.Equal(lv + 1, hero.actProperty[GameProperty.lv]);
+            Assert.All(hero.stones, s => Assert.Null(s));
+        }
+    }
+}
