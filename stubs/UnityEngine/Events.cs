@@ -1,6 +1,10 @@
-// Stand-in for the Unity engine: events that call their listeners.
+// Stand-in for the Unity engine: events that call their listeners. Listeners set in a prefab
+// description (persistent calls: an object and a method name) are copied with the prefab, as the
+// inspector's are, and called before the ones added at run time.
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine.Events
 {
@@ -10,8 +14,36 @@ namespace UnityEngine.Events
 
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
-    [System.Serializable]
-    public class UnityEvent
+    [Serializable]
+    public class PersistentCall
+    {
+        public Object target;
+        public string methodName;
+
+        internal void Invoke(object[] args)
+        {
+            if (target == null) return;
+            MethodInfo m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                .FirstOrDefault(x => x.Name == methodName && x.GetParameters().Length == args.Length);
+            if (m == null) throw new MissingMethodException(target.GetType().Name, methodName);
+            m.Invoke(target, args);
+        }
+    }
+
+    [Serializable]
+    public abstract class UnityEventBase
+    {
+        [SerializeField]
+        internal List<PersistentCall> m_Calls = new List<PersistentCall>();
+
+        protected void InvokePersistent(params object[] args)
+        {
+            foreach (PersistentCall call in m_Calls.ToList()) call.Invoke(args);
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
     {
         private readonly List<UnityAction> listeners = new List<UnityAction>();
 
@@ -21,11 +53,15 @@ namespace UnityEngine.Events
 
         public void RemoveAllListeners() { listeners.Clear(); }
 
-        public void Invoke() { foreach (UnityAction l in listeners.ToList()) l(); }
+        public void Invoke()
+        {
+            InvokePersistent();
+            foreach (UnityAction l in listeners.ToList()) l();
+        }
     }
 
-    [System.Serializable]
-    public class UnityEvent<T0>
+    [Serializable]
+    public class UnityEvent<T0> : UnityEventBase
     {
         private readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
 
@@ -35,6 +71,10 @@ namespace UnityEngine.Events
 
         public void RemoveAllListeners() { listeners.Clear(); }
 
-        public void Invoke(T0 arg0) { foreach (UnityAction<T0> l in listeners.ToList()) l(arg0); }
+        public void Invoke(T0 arg0)
+        {
+            InvokePersistent(arg0);
+            foreach (UnityAction<T0> l in listeners.ToList()) l(arg0);
+        }
     }
 }

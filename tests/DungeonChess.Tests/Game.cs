@@ -60,6 +60,7 @@ namespace DungeonChess.Tests
             SceneManager.sceneLoaded += build;
             SceneManager.LoadScene(scene);
             SceneManager.sceneLoaded -= build;
+            GameStateManager.activeScene = scene;
             Engine.Frames(2);
         }
 

@@ -1,0 +1,117 @@
+using System.Linq;
+using Assets.Scripts.SuperUI;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+namespace DungeonChess.Tests
+{
+    public class WarehouseTests
+    {
+        private static HeroData Paladin
+        {
+            get { return DataWare.heroDatas.First(h => h.config.key == "圣骑士"); }
+        }
+
+        [Fact]
+        public void WearingAndTakingOffGoesThroughTheSlotAndTheWarehouse()
+        {
+            Game.Home();
+            var hero = Paladin;
+            var sword = Equip.Creat(ConfigDataBase.GetData<EquipConfig>("长剑"), 1, 0);
+            HomeManager.Instance.ShowHeroInform(hero);
+            Engine.Frames(3);
+            float physical = hero.eqpProperty[GameProperty.physical];
+            var slot = Home_HeroInfrom.Instance.eqpsGrid[(int)EqpType.Weapon];
+            slot.OnClick();
+            Home_EqpSelect.Instance.addPos.GetComponentsInChildren<EqpInWare>().Single(e => e.equip == sword).OnClick();
+            Engine.Frame();
+            Assert.Same(sword, hero.equips[0]);
+            Assert.DoesNotContain(sword, DataWare.eqps);
+            Assert.True(hero.eqpProperty[GameProperty.physical] > physical);
+
+            slot.OnClick();
+            Home_EqpSelect.Instance.addPos.GetComponentsInChildren<EqpInWare>().First().OnClick();
+            Engine.Frame();
+            Assert.Null(hero.equips[0]);
+            Assert.Contains(sword, DataWare.eqps);
+        }
+
+        [Fact]
+        public void TheTooltipShowsTheSuitWithItsWornAndMissingPieces()
+        {
+            Game.Home();
+            var hero = Paladin;
+            var sword = Equip.Creat(ConfigDataBase.GetData<EquipConfig>("长剑"), 1, 0);
+            hero.WearEqp(sword, 0);
+            HomeManager.Instance.ShowHeroInform(hero);
+            Engine.Frames(3);
+            var inform = SuperResource.GetInstance("EqpInform").GetComponent<EqpInform>();
+            inform.Init(sword);
+            var suit = inform.GetComponentInChildren<SuitTitle>();
+            Assert.Equal("骑士套装", suit.title.text);
+            var pieces = suit.GetComponentsInChildren<UnityEngine.UI.Text>().Skip(1).ToList();
+            Assert.Equal(new[] { "长剑", "头盔" }, pieces.Select(p => p.text));
+            Assert.Equal(ColorConfig.GetColor("灰色"), pieces[1].color);
+            hero.TakeOffEqp(0);
+        }
+
+        private static PointerEventData At(Vector2 p)
+        {
+            return new PointerEventData { position = p, pressPosition = p };
+        }
+
+        private static void Drag(SuperDrag drag, Vector2 to)
+        {
+            drag.OnBeginDrag(At(drag.transform.position));
+            drag.OnDrag(At(to));
+            drag.OnEndDrag(At(to));
+        }
+
+        [Fact]
+        public void ACellDraggedToAnEmptySlotMovesAndOneDraggedToTheSellerIsSold()
+        {
+            Game.Home();
+            var helmet = Equip.Creat(ConfigDataBase.GetData<EquipConfig>("头盔"), 1, 0);
+            HomeManager.Instance.Switch(5);
+            Warehouse.Instance.Switch(1);
+            Engine.Frame();
+            var cell = Warehouse.Instance.GetComponentsInChildren<EqpInWare>().Single(e => e.equip == helmet);
+            var slots = Warehouse.Instance.eqpGridPos.GetComponentsInChildren<SuperDragReceiver>();
+            Assert.Equal(DataWare.EqpMaxCount, slots.Length);
+            var target = slots.Last();
+            target.transform.position = new Vector3(500, 500, 0);
+
+            Drag(cell.GetComponent<SuperDrag>(), new Vector2(500, 500));
+            Assert.Same(target.transform, cell.transform.parent);
+
+            var seller = Object.FindObjectOfType<Seller>();
+            seller.transform.position = new Vector3(900, 900, 0);
+            int money = DataWare.Money;
+            Drag(cell.GetComponent<SuperDrag>(), new Vector2(900, 900));
+            Engine.Frame();
+            Assert.Equal(money + helmet.config.sell, DataWare.Money);
+            Assert.DoesNotContain(helmet, DataWare.eqps);
+            Assert.True(cell == null);
+        }
+
+        [Fact]
+        public void OneClickSellSellsTheLowRankStones()
+        {
+            Game.Home();
+            foreach (var old in DataWare.items.ToList())
+            {
+                DataWare.RemoveItem(old);
+            }
+            var low = Item.Creat(ConfigDataBase.GetData<ItemConfig>("维生素A1"));
+            var best = Item.Creat(ConfigDataBase.GetData<ItemConfig>("维生素A1"), true);
+            int money = DataWare.Money;
+            Object.FindObjectOfType<Seller>().OnClickSell();
+            MsgBox.Instance.Ok();
+            Engine.Frames(3);
+            Assert.Equal(low.Rank <= 0.65f, !DataWare.items.Contains(low));
+            Assert.Contains(best, DataWare.items);
+            Assert.Equal(money + (low.Rank <= 0.65f ? low.config.sell : 0), DataWare.Money);
+        }
+    }
+}
