@@ -60,6 +60,7 @@ namespace DungeonChess.Tests
             {
                 return;
             }
+            DataWare.Money = 1000;
             int money = DataWare.Money;
             int price = ParameterConfig.Data.hero_active_cost[DataWare.heroDatas.Count];
             HomeManager.Instance.ShowHeroInform(ranger);
@@ -121,6 +122,7 @@ namespace DungeonChess.Tests
             hero.actProperty[GameProperty.lv] = 2;
             HomeManager.Instance.ShowHeroInform(hero);
             Engine.Frames(3);
+            DataWare.Money = 1000;
             int money = DataWare.Money;
             Home_HeroInfrom.Instance.OnClickRebuilt();
             MsgBox.Instance.Ok();
