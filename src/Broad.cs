@@ -46,8 +46,8 @@ public class Broad
         // not the spawn time.
         Task_Saver task = new Task_Saver() { regTime = saver.regTime, taskId = tc.id };
         List<ItemConfig> drops = tc.fix_reward_drop.ToList();
-        // The upper bound is exclusive, so count is always fix_reward_count[0].
-        int count = Random.Range(tc.fix_reward_count[0], tc.fix_reward_count[0] + 1);
+        // fix_reward_count holds the lower and upper count, both included.
+        int count = Random.Range(tc.fix_reward_count[0], tc.fix_reward_count[1] + 1);
         for (int i = 0; i < count; i++)
         {
             if (drops.Count <= 0)

@@ -120,7 +120,7 @@ public static class DataWare
 
     public static bool CheckDiffMode(TaskConfig task)
     {
-        return SaveData.difficultyMode && SingleGameObject<Home_Expedition>.Instance.taskConfig.diff == 2 && task.task_level >= StarLevel;
+        return SaveData.difficultyMode && task.diff == 2 && task.task_level >= StarLevel;
     }
 
     public static void ClearanceAdd(int diff)

@@ -61,6 +61,23 @@ namespace DungeonChess.Tests
         }
 
         [Fact]
+        public void TheHardModeOfAHardTaskScalesItsMonstersInBattle()
+        {
+            Game.Ready();
+            DataWare.DiffMode = true;
+            try
+            {
+                Game.Battle("圣骑士");
+                // DiffCorr's diif_hero column, for a diff 2 task at the board's star level
+                Assert.Equal(2f, Stage.roomContainer.monsterMulProperty[GameProperty.hp]);
+            }
+            finally
+            {
+                DataWare.DiffMode = false;
+            }
+        }
+
+        [Fact]
         public void ASummonPlacesItsMonsterBesideTheUserAndItJoinsTheTurnOrder()
         {
             var heros = Game.Battle("游侠");

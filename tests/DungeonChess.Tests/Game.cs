@@ -49,6 +49,11 @@ namespace DungeonChess.Tests
         public static void Load(string scene, Action loaded = null)
         {
             Ready();
+            // A battle still open ends the way the player leaves one, so the next scene starts clean.
+            if (Stage.Instance != null && Stage.roomContainer != null)
+            {
+                Stage.Cheating_Lost(false);
+            }
             UnityAction<Scene, LoadSceneMode> build = (s, m) =>
             {
                 UnityEngine.Object.Instantiate(Prefab.FromFile(Path.Combine(AppContext.BaseDirectory, "Scenes", scene + ".scene")));
@@ -79,11 +84,6 @@ namespace DungeonChess.Tests
         /// </summary>
         public static List<Hero> Battle(params string[] heroKeys)
         {
-            // A battle still open ends the way the player leaves one, so this one starts clean.
-            if (Stage.Instance != null && Stage.roomContainer != null)
-            {
-                Stage.Cheating_Lost(false);
-            }
             var heros = new List<Hero>();
             Load("battlefield", () =>
             {

@@ -1,0 +1,130 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace DungeonChess.Tests
+{
+    public class ExpeditionTests
+    {
+        private static Home_PerBoard Board()
+        {
+            HomeManager.Instance.Switch(3);
+            Engine.Frame();
+            return Home_Broad_Manager.Instance.GetComponentsInChildren<Home_PerBoard>().Single();
+        }
+
+        private static Home_PerTask FirstTask(Broad broad)
+        {
+            HomeManager.Instance.Switch(6);
+            Home_Task_Manager.Instance.Init(broad);
+            return Home_Task_Manager.Instance.taskPos.GetComponentsInChildren<Home_PerTask>().First();
+        }
+
+        [Fact]
+        public void ABoardFillsItsTaskListOnItsTimerAndDropsExpiredTasks()
+        {
+            Game.Home();
+            SuperTimer.SynWorldTime(new DateTime(2022, 3, 1, 12, 0, 0));
+            var board = Board();
+            board.broad.saver.tasks.Clear();
+            board.broad.MaxTaskTime();
+            Engine.Frames(4);
+            Assert.Equal(board.broad.config.max_task_count, board.broad.saver.tasks.Count);
+            Assert.Equal("text_task_count_down --", board.countDown.text);
+
+            // An hour later every task is past its 60 minute timeout.
+            var first = board.broad.saver.tasks[0];
+            SuperTimer.SynWorldTime(SuperTimer.Now.AddMinutes(61));
+            Engine.Frame();
+            Assert.DoesNotContain(first, board.broad.saver.tasks);
+        }
+
+        [Fact]
+        public void ATasksFixedDropsAreRolledBetweenBothBounds()
+        {
+            Game.Ready();
+            var broad = DataWare.broads[0];
+            var task = ConfigDataBase.GetData<TaskConfig>("墓穴清扫");
+            var counts = Enumerable.Range(0, 40).Select(i =>
+            {
+                broad.AddTask(task);
+                var saver = broad.saver.tasks.Last();
+                broad.saver.tasks.Remove(saver);
+                return saver.itemFixDropList.Count;
+            }).Distinct().OrderBy(c => c);
+            Assert.Equal(new[] { task.fix_reward_count[0], task.fix_reward_count[1] }, counts);
+        }
+
+        [Fact]
+        public void PreparingAnExpeditionSelectsHeroesBuysPotionsAndRatesIt()
+        {
+            Game.Home();
+            DataWare.Money = 1000;
+            var broad = DataWare.broads[0];
+            broad.AddTask(ConfigDataBase.GetData<TaskConfig>("墓穴清扫"));
+            FirstTask(broad).OnClick();
+            Engine.Frame();
+            var exp = Home_Expedition.Instance;
+            Assert.Equal(4, HomeManager.Instance.page);
+            Assert.Equal(exp.taskConfig.max_hero, exp.emptyHeroFramePos.childCount);
+
+            var hero = exp.allHeroFramePos.GetComponentsInChildren<Home_PerHero>().First();
+            hero.heroData.actProperty[GameProperty.nenergy] = 3;
+            hero.OnClick();
+            Assert.Same(exp.heroGoFramePos, hero.transform.parent);
+            exp.pharmacyFrameSelect.GetComponentInChildren<Pharmacy>().OnClick();
+            Engine.Frame();
+            Assert.Equal(1, DataWare.PharmacyDic.Values.Sum());
+            Assert.Equal(1000 - 20, HomeManager.Instance.Money);
+            Assert.NotEqual("text_success 0%", exp.successRate.text);
+        }
+
+        [Fact]
+        public void GoingSpendsEnergyTakesTheTaskAndHeadsForTheBattlefield()
+        {
+            Game.Home();
+            var broad = DataWare.broads[0];
+            broad.AddTask(ConfigDataBase.GetData<TaskConfig>("墓穴清扫"));
+            var perTask = FirstTask(broad);
+            var saver = perTask.saver;
+            perTask.OnClick();
+            Engine.Frame();
+            var exp = Home_Expedition.Instance;
+            var hero = exp.allHeroFramePos.GetComponentsInChildren<Home_PerHero>().First();
+            hero.heroData.actProperty[GameProperty.nenergy] = 3;
+            hero.OnClick();
+            exp.GO();
+            // fewer heroes than slots: the player confirms
+            MsgBox.Instance.Ok();
+            Engine.Frames(3);
+            Assert.Equal(2, hero.heroData.actProperty[GameProperty.nenergy]);
+            Assert.DoesNotContain(saver, broad.saver.tasks);
+        }
+
+        [Fact]
+        public void AutoResolveWinsWhenTheDrawIsUnderTheRate()
+        {
+            Game.Home();
+            var broad = DataWare.broads[0];
+            broad.AddTask(ConfigDataBase.GetData<TaskConfig>("墓穴清扫"));
+            FirstTask(broad).OnClick();
+            Engine.Frame();
+            var exp = Home_Expedition.Instance;
+            var hero = exp.allHeroFramePos.GetComponentsInChildren<Home_PerHero>().First();
+            hero.heroData.actProperty[GameProperty.nenergy] = 3;
+            hero.OnClick();
+            Engine.Frame();
+            int rate = int.Parse(exp.successRate.text.Split(' ')[1].TrimEnd('%'));
+            UnityEngine.Random.InitState(7);
+            float draw = UnityEngine.Random.Range(0f, 1f);
+            UnityEngine.Random.InitState(7);
+            int money = DataWare.Money;
+            exp.GO2();
+            bool won = draw < rate / 100f;
+            Assert.True(Settlement.Instance.Show);
+            Assert.Equal(won, Settlement.Instance.titleWin.activeSelf);
+            Assert.Equal(money + (won ? exp.taskConfig.gold_reward : 0), DataWare.Money);
+        }
+    }
+}
