@@ -1,0 +1,103 @@
+using System;
+using System.Linq;
+using LitJson;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace DungeonChess.Tests
+{
+    public class SystemTests
+    {
+        [Fact]
+        public void ComingBackToTheGameResyncsTheWorldTime()
+        {
+            Game.Ready();
+            SuperTimer.SynWorldTime(new DateTime(2000, 1, 1));
+            Engine.Pause(true);
+            Engine.Pause(false);
+            Engine.Frames(5);
+            // No time server answers here, so the game takes the local clock.
+            Assert.True(Math.Abs((SuperTimer.Now - DateTime.Now).TotalMinutes) < 1);
+        }
+
+        [Fact]
+        public void TheHomeShowsTheKeptLoginNoticesWhenTheServerRefuses()
+        {
+            Game.Ready();
+            PlayerPrefs.SetString("feihua", "新版本上线");
+            Game.Home();
+            Engine.Frames(3);
+            var notice = UnityEngine.Object.FindObjectOfType<Feihua>();
+            Assert.Equal("新版本上线", notice.tx.text);
+            Assert.True(notice.bg.enabled);
+            Assert.Equal("新版本上线", PlayerPrefs.GetString("feihua"));
+        }
+
+        [Fact]
+        public void PlayerDataIsSavedAndLoadsBack()
+        {
+            Game.Home();
+            var hero = DataWare.heroDatas.First();
+            var stone = Item.Creat(ConfigDataBase.GetData<ItemConfig>("维生素A1"));
+            hero.AddStone(stone, 1);
+            hero.actProperty[GameProperty.lv] = 4;
+            hero.Save();
+            DataWare.Money = 777;
+            DataWare.Save(true);
+
+            var loaded = HeroData.Load(hero.saver.SaveKey);
+            Assert.Equal(4, loaded.actProperty[GameProperty.lv]);
+            Assert.Equal(hero.config, loaded.config);
+            Assert.Equal(stone.config, loaded.stones[1].config);
+            Assert.Equal(hero.activeSkills, loaded.activeSkills);
+            var save = JsonMapper.ToObject(PlayerPrefs.GetString("DungeonChess"));
+            Assert.Equal(777, (int)save["money"]);
+            Assert.Contains(hero.saver.SaveKey, save["heroKeys"].ToJson());
+            hero.RemoveStone(1);
+            hero.actProperty[GameProperty.lv] = 1;
+            hero.Save();
+        }
+
+        [Fact]
+        public void HelpTipsAndTheMessageBoxShowTheirText()
+        {
+            Game.Battle("圣骑士");
+            GuideInBattlefield.Instance.AddButton("tip_cannot_get_date");
+            var help = GuideInBattlefield.Instance.GetComponentInChildren<HelpButton>();
+            help.OnClick();
+            Engine.Frames(2);
+            var frame = UnityEngine.Object.FindObjectOfType<HelpFrame>();
+            Assert.Equal("无法获取数据，请检查网络", frame.content.text);
+
+            Tip.Instance.Tips("tip_version_lll");
+            Assert.Equal("此版本未激活或激活数已满", Tip.Instance.GetComponentsInChildren<Text>().Last().text);
+
+            bool ok = false, cancel = false;
+            MsgBox.Instance.SetContent("确定?", () => ok = true, () => cancel = true);
+            Assert.True(MsgBox.Instance.Show);
+            MsgBox.Instance.Cancel();
+            Engine.Frames(3);
+            Assert.True(cancel);
+            Assert.False(ok);
+            Assert.False(MsgBox.Instance.Show);
+        }
+
+        [Fact]
+        public void TheDebugAdderCreatesStonesByShortIdAndStopsAtAnUnknownOne()
+        {
+            Game.Ready();
+            // The adder shows only in a build made for testing.
+            GameManager.Instance.testControl = true;
+            Game.Home();
+            GameManager.Instance.testControl = false;
+            var adder = UnityEngine.Object.FindObjectOfType<TestAddButton>();
+            int count = DataWare.items.Count;
+            adder.configText.text = "A1, Z9";
+            adder.count.text = "2";
+            adder.AddItem();
+            Assert.Equal(count + 2, DataWare.items.Count);
+            Assert.Equal("没有<维生素Z9>的物品", Tip.Instance.GetComponentsInChildren<Text>().Last().text);
+        }
+    }
+}
