@@ -63,11 +63,24 @@ public static class SuperTimer
     {
         private void Update()
         {
-            foreach (var f in frameFunctions.ToList())
+            List<XY<Func<object, bool>, object>> now;
+            lock (frameFunctions)
             {
-                if (frameFunctions.Contains(f) && f.x(f.y))
+                now = frameFunctions.ToList();
+            }
+            foreach (var f in now)
+            {
+                bool registered;
+                lock (frameFunctions)
                 {
-                    frameFunctions.Remove(f);
+                    registered = frameFunctions.Contains(f);
+                }
+                if (registered && f.x(f.y))
+                {
+                    lock (frameFunctions)
+                    {
+                        frameFunctions.Remove(f);
+                    }
                 }
             }
         }
@@ -260,7 +273,10 @@ public static class SuperTimer
     /// </summary>
     public static void RegisterFrameFunction(Func<object, bool> function, object arg)
     {
-        frameFunctions.Add(new XY<Func<object, bool>, object>(function, arg));
+        lock (frameFunctions)
+        {
+            frameFunctions.Add(new XY<Func<object, bool>, object>(function, arg));
+        }
         // The helper calls the frame functions.
         CreateHelper();
     }
@@ -270,7 +286,12 @@ public static class SuperTimer
     /// </summary>
     public static void TryRegisterFrameFunction(Func<object, bool> function, object arg = null)
     {
-        if (!frameFunctions.Any(f => f.x == function))
+        bool registered;
+        lock (frameFunctions)
+        {
+            registered = frameFunctions.Any(f => f.x == function);
+        }
+        if (!registered)
         {
             RegisterFrameFunction(function, arg);
         }
@@ -278,7 +299,11 @@ public static class SuperTimer
 
     public static void LogoutFrameFunction(Func<object, bool> function)
     {
-        frameFunctions.RemoveAll(f => f.x == function);
+        // Also called from finalizers (EffectCreator's), off the main thread.
+        lock (frameFunctions)
+        {
+            frameFunctions.RemoveAll(f => f.x == function);
+        }
     }
 
     public static void FpsSet(int frames, bool show)

@@ -38,12 +38,27 @@ namespace UnityEngine
         public int backSortingOrder;
     }
 
+    /// <summary>
+    /// Holds its parameters. No clip plays: a state that a bool turns on ends at the next frame, when
+    /// the controller's state behaviours (listed in the description) get OnStateExit.
+    /// </summary>
     public class Animator : Behaviour
     {
         private readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         public float speed = 1;
+        public List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
 
-        public void SetBool(string name, bool value) { parameters[name] = value; }
+        public void SetBool(string name, bool value)
+        {
+            bool starts = value && !GetBool(name);
+            parameters[name] = value;
+            if (starts && behaviours.Count > 0)
+                Engine.Later(0, () =>
+                {
+                    if (this == null) return;
+                    foreach (StateMachineBehaviour b in behaviours) b.OnStateExit(this, new AnimatorStateInfo(), 0);
+                });
+        }
 
         public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && (bool)v; }
 

@@ -88,15 +88,15 @@ namespace DungeonChess.Tests
 
             summon.Use();
             Assert.Equal(1, SummonSkill.summoning);
-            Engine.Frames(30);
-
-            Assert.Equal(0, SummonSkill.summoning);
             var skeleton = Monster.AllMonster.Skip(before).Single();
             Assert.Equal(Camp.Hero, skeleton.Camp);
             Assert.True(MapGrid.Distance(skeleton.BlowGrid, ranger.BlowGrid) <= 1);
-            Assert.Contains(skeleton, SingleObject<RoundManager>.Instance.runders);
             Assert.Equal(3, summon.ResidualCd);
             Assert.Equal(3, skeleton.deathTimer);
+            Engine.Frames(30);
+
+            Assert.Equal(0, SummonSkill.summoning);
+            Assert.Contains(skeleton, SingleObject<RoundManager>.Instance.runders);
         }
     }
 }

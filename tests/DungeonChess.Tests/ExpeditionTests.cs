@@ -100,6 +100,13 @@ namespace DungeonChess.Tests
             Engine.Frames(3);
             Assert.Equal(2, hero.heroData.actProperty[GameProperty.nenergy]);
             Assert.DoesNotContain(saver, broad.saver.tasks);
+            // The switch to the battlefield passes the licence check first; refused here, it
+            // ends back at the start.
+            for (int i = 0; i < 600 && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "start"; i++)
+            {
+                Engine.Frame();
+            }
+            Assert.Equal("start", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         }
 
         [Fact]

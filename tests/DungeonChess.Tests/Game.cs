@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using cn.bmob.api;
 using UnityEngine;
 using UnityEngine.Events;
@@ -44,16 +45,24 @@ namespace DungeonChess.Tests
         }
 
         /// <summary>
+        /// A battle still open ends the way the player leaves one (a loss), so the next scene starts
+        /// clean.
+        /// </summary>
+        public static void EndBattle()
+        {
+            if (Stage.Instance != null && Stage.roomContainer != null)
+            {
+                Stage.Cheating_Lost(false);
+            }
+        }
+
+        /// <summary>
         /// Loads a scene as the engine would, with the objects of its description (Scenes/NAME.scene).
         /// </summary>
         public static void Load(string scene, Action loaded = null)
         {
             Ready();
-            // A battle still open ends the way the player leaves one, so the next scene starts clean.
-            if (Stage.Instance != null && Stage.roomContainer != null)
-            {
-                Stage.Cheating_Lost(false);
-            }
+            EndBattle();
             UnityAction<Scene, LoadSceneMode> build = (s, m) =>
             {
                 UnityEngine.Object.Instantiate(Prefab.FromFile(Path.Combine(AppContext.BaseDirectory, "Scenes", scene + ".scene")));
@@ -63,8 +72,14 @@ namespace DungeonChess.Tests
                 }
             };
             SceneManager.sceneLoaded += build;
-            SceneManager.LoadScene(scene);
-            SceneManager.sceneLoaded -= build;
+            try
+            {
+                SceneManager.LoadScene(scene);
+            }
+            finally
+            {
+                SceneManager.sceneLoaded -= build;
+            }
             GameStateManager.activeScene = scene;
             Engine.Frames(2);
         }
@@ -80,10 +95,44 @@ namespace DungeonChess.Tests
         }
 
         /// <summary>
+        /// A tap on the screen where a world point shows, as the player's finger gives it.
+        /// </summary>
+        public static void Tap(Vector3 world, int holdFrames = 1)
+        {
+            Vector3 screen = Camera.main.WorldToScreenPoint(world);
+            for (int i = 0; i < holdFrames; i++)
+            {
+                Input.SetMouse(screen, true);
+                Engine.Frame();
+            }
+            Input.SetMouse(screen, false);
+            Engine.Frame();
+        }
+
+        /// <summary>
+        /// Runs frames until a hero has the turn (monsters play theirs on the way), and returns it.
+        /// </summary>
+        public static Hero HeroTurn()
+        {
+            for (int i = 0; i < 3000; i++)
+            {
+                var hero = Hero.AllHeros.FirstOrDefault(h => h.Recorder.Active);
+                if (hero != null && !RoundManager.MonsterTrun && !Hero.Moving && ClickLimit.AlowClick)
+                {
+                    return hero;
+                }
+                Engine.Frame();
+            }
+            throw new InvalidOperationException("no hero turn came");
+        }
+
+        /// <summary>
         /// The battlefield as Home_Expedition.GameInit opens it: the heroes of the data and the task's room.
         /// </summary>
         public static List<Hero> Battle(params string[] heroKeys)
         {
+            // The same room and the same dice every time.
+            UnityEngine.Random.InitState(1);
             var heros = new List<Hero>();
             Load("battlefield", () =>
             {

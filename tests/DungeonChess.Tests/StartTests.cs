@@ -17,6 +17,7 @@ namespace DungeonChess.Tests
                     StartSceneHost.Build();
                 }
             };
+            Game.EndBattle();
             SceneManager.sceneLoaded += build;
             SceneManager.LoadScene("start");
             Engine.Frames(2);
