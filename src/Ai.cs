@@ -168,7 +168,7 @@ public class Ai
             }
         });
 
-        // Wakes on spawn if a hero is already in alert range, but only once the character exists.
+        // Wakes on spawn if a hero is already in alert range, once the character stands on a grid.
         SuperTimer.CoroutineStart(WaitCheck(), this);
 
 
@@ -178,7 +178,7 @@ public class Ai
     }
     private IEnumerator WaitCheck()
     {
-        yield return SuperTimer.WaitUntil(o => blowCharacter != null);
+        yield return SuperTimer.WaitUntil(o => blowCharacter.BlowGrid != null);
         CheckAndAwake();
     }
     private bool active;

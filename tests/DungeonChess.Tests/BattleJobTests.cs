@@ -4,8 +4,14 @@ using Xunit;
 
 namespace DungeonChess.Tests
 {
-    public class BattleJobTests
+    public class BattleJobTests : System.IDisposable
     {
+        // A battle a test opens ends with it.
+        public void Dispose()
+        {
+            Game.EndBattle();
+        }
+
         [Fact]
         public void TheRoomHasItsGridsHeroesOnTheFirstRowMonstersAndFog()
         {
@@ -34,8 +40,14 @@ namespace DungeonChess.Tests
 
 namespace DungeonChess.Tests
 {
-    public class BattleMoveTests
+    public class BattleMoveTests : System.IDisposable
     {
+        // A battle a test opens ends with it.
+        public void Dispose()
+        {
+            Game.EndBattle();
+        }
+
         [Fact]
         public void ATapOnAReachableGridWalksTheHeroThereForItsSteps()
         {

@@ -4,8 +4,14 @@ using Xunit;
 
 namespace DungeonChess.Tests
 {
-    public class BattleTests
+    public class BattleTests : System.IDisposable
     {
+        // A battle a test opens ends with it.
+        public void Dispose()
+        {
+            Game.EndBattle();
+        }
+
         // A free board of grids, made and linked as RoomContainer.CreatRoom makes a room.
         private static MapGrid[,] Board(int rows, int cols)
         {

@@ -5,8 +5,14 @@ using Xunit;
 
 namespace DungeonChess.Tests
 {
-    public class ExpeditionTests
+    public class ExpeditionTests : System.IDisposable
     {
+        // A battle a test opens ends with it.
+        public void Dispose()
+        {
+            Game.EndBattle();
+        }
+
         private static Home_PerBoard Board()
         {
             HomeManager.Instance.Switch(3);
@@ -18,6 +24,8 @@ namespace DungeonChess.Tests
         {
             HomeManager.Instance.Switch(6);
             Home_Task_Manager.Instance.Init(broad);
+            // the rows of an earlier list go at the end of the frame
+            Engine.Frame();
             return Home_Task_Manager.Instance.taskPos.GetComponentsInChildren<Home_PerTask>().First();
         }
 
@@ -62,6 +70,8 @@ namespace DungeonChess.Tests
             Game.Home();
             DataWare.Money = 1000;
             var broad = DataWare.broads[0];
+            broad.saver.tasks.Clear();
+            broad.saver.regTime = SuperTimer.Now;
             broad.AddTask(ConfigDataBase.GetData<TaskConfig>("墓穴清扫"));
             FirstTask(broad).OnClick();
             Engine.Frame();
@@ -85,6 +95,8 @@ namespace DungeonChess.Tests
         {
             Game.Home();
             var broad = DataWare.broads[0];
+            broad.saver.tasks.Clear();
+            broad.saver.regTime = SuperTimer.Now;
             broad.AddTask(ConfigDataBase.GetData<TaskConfig>("墓穴清扫"));
             var perTask = FirstTask(broad);
             var saver = perTask.saver;
@@ -114,6 +126,8 @@ namespace DungeonChess.Tests
         {
             Game.Home();
             var broad = DataWare.broads[0];
+            broad.saver.tasks.Clear();
+            broad.saver.regTime = SuperTimer.Now;
             broad.AddTask(ConfigDataBase.GetData<TaskConfig>("墓穴清扫"));
             FirstTask(broad).OnClick();
             Engine.Frame();

@@ -146,6 +146,8 @@ namespace DungeonChess.Tests
                     h.Init(data);
                     heros.Add(h);
                 }
+                // the task was taken from the first board's list
+                Home_Task_Manager.useBroad = DataWare.broads[0];
                 Stage.Instance.CreatRoom(new Task_Saver { taskId = 1 }, heros);
             });
             return heros;

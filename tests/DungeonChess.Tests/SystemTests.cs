@@ -7,8 +7,14 @@ using Xunit;
 
 namespace DungeonChess.Tests
 {
-    public class SystemTests
+    public class SystemTests : System.IDisposable
     {
+        // A battle a test opens ends with it.
+        public void Dispose()
+        {
+            Game.EndBattle();
+        }
+
         [Fact]
         public void ComingBackToTheGameResyncsTheWorldTime()
         {

@@ -1,0 +1,181 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace DungeonChess.Tests
+{
+    public class BattleActionTests : System.IDisposable
+    {
+        // A battle a test opens ends with it.
+        public void Dispose()
+        {
+            Game.EndBattle();
+        }
+
+        // A monster moved next to the hero, as the battle would bring it there.
+        private static Monster Beside(Hero hero)
+        {
+            var monster = Monster.AllMonster.First();
+            var grid = hero.BlowGrid.GetDistance(1, 1).First(g => g.IsEmpty && g.onto == null);
+            monster.BlowGrid = grid;
+            monster.RecoveryPostion();
+            return monster;
+        }
+
+        [Fact]
+        public void AMeleeSkillHurtsTheTargetAndPaysItsCost()
+        {
+            Game.Battle("圣骑士");
+            var hero = Game.HeroTurn();
+            var monster = Beside(hero);
+            // no dodge, so the swing lands
+            monster.SetProperty(GameProperty.dodge, 0, false);
+            float hp = monster.GetProperty(GameProperty.nhp);
+            hero.SetProperty(GameProperty.nap, 200);
+            float ap = hero.GetProperty(GameProperty.nap);
+            var slash = hero.ActiveSkills.First(s => s.SkillName == "斩击");
+            slash.Use(monster);
+            Assert.Equal(ap - 100, hero.GetProperty(GameProperty.nap));
+            Assert.True(hero.Acted);
+            Engine.Frames(60);
+            Assert.True(monster.GetProperty(GameProperty.nhp) < hp);
+        }
+
+        [Fact]
+        public void AHealRestoresAnAllysHealth()
+        {
+            Game.Battle("圣骑士");
+            var hero = Game.HeroTurn();
+            hero.SetProperty(GameProperty.nhp, -100);
+            float hp = hero.GetProperty(GameProperty.nhp);
+            hero.SetProperty(GameProperty.nap, 200);
+            hero.ActiveSkills.First(s => s.SkillName == "圣光").Use(hero);
+            Engine.Frames(60);
+            Assert.True(hero.GetProperty(GameProperty.nhp) > hp);
+            Assert.Equal(2, hero.ActiveSkills.First(s => s.SkillName == "圣光").ResidualCd);
+        }
+
+        [Fact]
+        public void APassiveSkillKeepsItsStateOnTheHero()
+        {
+            Game.EndBattle();
+            Game.Ready();
+            var heros = Game.Battle("圣骑士");
+            var hero = heros[0];
+            float def = hero.GetProperty(GameProperty.def);
+            var toughness = new PassiveSkill(ConfigDataBase.GetData<PassiveSkillConfig>("坚韧"), hero);
+            hero.PassiveSkills.Add(toughness);
+            toughness.Active = true;
+            Assert.Equal(def + 5, hero.GetProperty(GameProperty.def));
+            Assert.Contains(hero.StatesContainer, s => s.config.key == "坚韧");
+        }
+
+        [Fact]
+        public void AComaStateTakesTheUnitsTurn()
+        {
+            Game.Battle("圣骑士");
+            var hero = Game.HeroTurn();
+            var stun = new State(ParameterConfig.Data.coma_state, hero, hero, false);
+            hero.StatesContainer.AddState(stun);
+            Assert.True(hero.StatesContainer.Any(s => s.Coma()));
+        }
+
+        [Fact]
+        public void APotionFromTheBarHealsTheActiveHero()
+        {
+            Game.EndBattle();
+            DataWare.PharmacyDic[ConfigDataBase.GetData<PharmacyConfig>("药水")] = 2;
+            Game.Battle("圣骑士");
+            var hero = Game.HeroTurn();
+            hero.SetProperty(GameProperty.nhp, -50);
+            float hp = hero.GetProperty(GameProperty.nhp);
+            PharmacyBar.Instance.addPos.GetComponentInChildren<Pharmacy>().OnClick();
+            Assert.Equal(hp + 30, hero.GetProperty(GameProperty.nhp));
+            Assert.Equal(1, DataWare.PharmacyDic.Values.Single());
+        }
+
+        [Fact]
+        public void UnitInformationShowsTheUnitsStatesAndSkills()
+        {
+            Game.Battle("圣骑士");
+            var hero = Game.HeroTurn();
+            hero.StatesContainer.AddState(new State(ParameterConfig.Data.coma_state, hero, hero, false));
+            CharacterInform.Instance.Show(hero);
+            Engine.Frame();
+            Assert.True(CharacterInform.Instance.Open);
+            Assert.Single(CharacterInform.Instance.stateFramePos.GetComponentsInChildren<StateInform>());
+            Assert.Equal(hero.ActiveSkills.Count + hero.PassiveSkills.Count, CharacterInform.Instance.skillFramePos.GetComponentsInChildren<SkillInform>().Length);
+        }
+
+        [Fact]
+        public void EndingTheTurnHandsItOn()
+        {
+            Game.Battle("圣骑士", "游侠");
+            var hero = Game.HeroTurn();
+            hero.Acted = true;
+            OnScene.Instance.E();
+            Assert.False(hero.Recorder.Active);
+        }
+
+        [Fact]
+        public void AForcedWinPaysTheGoldAndASurrenderLosesAfterConfirming()
+        {
+            Game.Battle("圣骑士");
+            Game.HeroTurn();
+            int money = DataWare.Money;
+            Stage.Cheating_Win();
+            Assert.True(Settlement.Instance.titleWin.activeSelf);
+            Assert.Equal(money + ConfigDataBase.GetData<TaskConfig>(1).gold_reward, DataWare.Money);
+
+            Game.Battle("圣骑士");
+            Game.HeroTurn();
+            Stage.Cheating_Lost();
+            Assert.False(Settlement.Instance.Show);
+            MsgBox.Instance.Ok();
+            Engine.Frames(3);
+            Assert.True(Settlement.Instance.titleLoss.activeSelf);
+            Assert.True(Stage.gameStop);
+        }
+
+        [Fact]
+        public void TheCameraFocusesOnAUnitAndADragMovesIt()
+        {
+            Game.Battle("圣骑士");
+            Game.HeroTurn();
+            var cam = Camera.main.transform;
+            // The room is wider than the view, so the camera moves along x within the room.
+            var monster = Monster.AllMonster.OrderBy(m => -Mathf.Abs(m.transform.position.x)).First();
+            monster.BlowGrid.Mode = Grid_Mode.Show;
+            Stage.Instance.Focus(monster);
+            Engine.Frames(120);
+            Assert.Equal(Mathf.Sign(monster.transform.position.x), Mathf.Sign(cam.position.x));
+            Assert.True(Mathf.Abs(cam.position.x) > 0.5f);
+
+            // A drag over the room moves the view the other way.
+            var grid = Stage.roomContainer.grids[4, 4];
+            Vector3 from = Camera.main.WorldToScreenPoint(grid.transform.position);
+            float before = cam.position.x;
+            float way = Mathf.Sign(before);
+            for (int i = 0; i <= 10; i++)
+            {
+                Input.SetMouse(from + new Vector3(20 * i * way, 0, 0), true);
+                Engine.Frame();
+            }
+            Input.SetMouse(from + new Vector3(200 * way, 0, 0), false);
+            Engine.Frame();
+            Assert.True(Mathf.Abs(cam.position.x) < Mathf.Abs(before));
+        }
+
+        [Fact]
+        public void ADialogShowsOverItsSpeaker()
+        {
+            Game.Battle("圣骑士");
+            var hero = Game.HeroTurn();
+            ChaDialog.SetDialog(hero, "前进！");
+            Engine.Frames(5);
+            var dialog = Object.FindObjectOfType<ChaDialog>();
+            Assert.Equal("前进！", dialog.text.text);
+        }
+    }
+}
