@@ -44,10 +44,9 @@ public static class GameStateManager
             SuperResource.LoadAsync();
             yield return SuperTimer.WaitUntil(o => SuperResource.IsDone);
         }
-        SuperTimer.OnError += log =>
-        {
-            SingleGameObject<Tip>.Instance.Tips(log.message, Color.green, 0.3f);
-        };
+        // Subscribed once, however many switches run.
+        SuperTimer.OnError -= ErrorTip;
+        SuperTimer.OnError += ErrorTip;
 
         //登录时间
         yield return TimeProo();
@@ -343,6 +342,11 @@ public static class GameStateManager
                 SuperTimer.SynWorldTime(System.DateTime.Now.AddHours(SingleGameObject<GameManager>.Instance.timeDelay));
             }
         }
+    }
+
+    static void ErrorTip(SuperTimer.ErrorLog log)
+    {
+        SingleGameObject<Tip>.Instance.Tips(log.message, Color.green, 0.3f);
     }
 
     static void BackAndTip(string k)

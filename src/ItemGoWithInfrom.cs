@@ -49,9 +49,8 @@ public class ItemGoWithInfrom : MonoBehaviour
         foreach ( var each in item.property )
         {
             sb.Append(Property.GetProStr(each.Key));
-            // A negative value prints its own minus after this sign, so it shows as "-" followed
-            // by the negative number.
-            sb.Append(each.Value >= 0 ? "+" : "-");
+            // A negative value prints its own minus sign.
+            sb.Append(each.Value >= 0 ? "+" : string.Empty);
             int min = item.config.arg_int_between[item.saver.randomIndex,index,0];
             int max = item.config.arg_int_between[item.saver.randomIndex,index,1];
             index++;

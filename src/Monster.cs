@@ -614,6 +614,7 @@ public class Monster : Onto, ICharacter, ISuperTouchRecever, IRounder, ISearch {
             SingleGameObject<HeroMenu>.Instance.Hide();
             return;
         } 
+        MessengerCenter<ICharacter>.Post(MSG_Charcter.Click, this, MessengerMode.DONT_REQUIRE_LISTENER);
     }
 
     public void On_LongClick(TouchInfrom tf) {

@@ -198,7 +198,7 @@ public class State
       if (dr.killer == target)
         foreach (var state in config.arg_state)
         {
-          State newState = new State(state, source, source, false);
+          State newState = new State(state, source, target, false);
           target.StatesContainer.AddState(newState);
         }
     }
@@ -305,16 +305,14 @@ public class State
     // 闪避增加
     else if (config.state_effect == StateEffect.DodgeAdd)
     {
-      if (dmg.damage > 0)
+      // A successful dodge (its damage already 0) resets the built-up bonus; each hit taken adds
+      // arg_float[0].
+      if (dmg.dodge)
+        this.property[GameProperty.dodge] = 0.0f;
+      else if (dmg.damage > 0)
       {
-        // A successful dodge resets the built-up bonus; each hit taken adds arg_float[0].
-        if (dmg.dodge)
-          this.property[GameProperty.dodge] = 0.0f;
-        else
-        {
-          QuickAnima();
-          this.property[GameProperty.dodge] += config.arg_float[0];
-        }
+        QuickAnima();
+        this.property[GameProperty.dodge] += config.arg_float[0];
       }
     }
     // 自信
@@ -540,9 +538,10 @@ public class State
     if (config.state_effect == StateEffect.Desperate)
     {
       QuickAnima();
-      // This sets the source to full HP without the usual incremental change.
-      source.SetProperty("nhp", source.GetProperty("hp"), false);
+      // The carrier is saved at full HP, set without the usual incremental change, and lives on.
+      target.SetProperty("nhp", target.GetProperty("hp"), false);
       DestroySelf();
+      return false;
     }
     return true;
   }

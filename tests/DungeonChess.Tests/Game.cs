@@ -54,6 +54,11 @@ namespace DungeonChess.Tests
             {
                 Stage.Cheating_Lost(false);
             }
+            if (Stage.Instance != null)
+            {
+                // the player reads the result before tapping on: effects under way finish
+                Engine.Frames(60);
+            }
         }
 
         /// <summary>
@@ -123,7 +128,8 @@ namespace DungeonChess.Tests
                 }
                 Engine.Frame();
             }
-            throw new InvalidOperationException("no hero turn came");
+            var now = SingleObject<RoundManager>.Instance.runders.FirstOrDefault(r => r.Recorder.Active);
+            throw new InvalidOperationException("no hero turn came; the turn is " + now + ", monster turn " + RoundManager.MonsterTrun + ", moving " + Hero.Moving + ", clicks " + ClickLimit.AlowClick + ", heroes " + Hero.AllHeros.Count);
         }
 
         /// <summary>

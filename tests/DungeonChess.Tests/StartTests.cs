@@ -37,5 +37,32 @@ namespace DungeonChess.Tests
             Assert.Equal("start", SceneManager.GetActiveScene().name);
             Assert.Equal("此版本未激活或激活数已满", StartSceneHost.TipText());
         }
+
+        [Fact]
+        public void EveryTapRunsTheSwitchButErrorsAreTippedOnce()
+        {
+            UnityAction<Scene, LoadSceneMode> build = (s, m) =>
+            {
+                if (s.name == "start")
+                {
+                    StartSceneHost.Build();
+                }
+            };
+            Game.EndBattle();
+            SceneManager.sceneLoaded += build;
+            SceneManager.LoadScene("start");
+            for (int tap = 0; tap < 2; tap++)
+            {
+                Engine.Frames(2);
+                Object.FindObjectOfType<StartScene>().OnClick();
+                for (int i = 0; i < 600 && StartSceneHost.TipText() == null; i++)
+                {
+                    Engine.Frame();
+                }
+            }
+            SceneManager.sceneLoaded -= build;
+            var onError = (System.Delegate)typeof(SuperTimer).GetField("OnError", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+            Assert.Single(onError.GetInvocationList());
+        }
     }
 }
