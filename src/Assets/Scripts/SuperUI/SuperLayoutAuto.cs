@@ -61,7 +61,7 @@ namespace Assets.Scripts.SuperUI
                 }
                 // Size is the scaled child sizes plus one interval between each pair, plus both
                 // paddings. Example: three children 100 high, interval 10, paddings 5 and 5 gives
-                // 340.
+                // 330.
                 rectTransform.sizeDelta = rectTransform.sizeDelta.SetVectorX(total - interval + PaddingTop + PaddingBottom);
             }
             else
