@@ -195,15 +195,15 @@ public class Stage : SingleGameObject<Stage>
     }
 
     /// <summary>
-    /// Win is blocked until the last reinforcement round has passed, e.g. last entry 5 needs
-    /// counter - 1 &gt;= 5, so counter 6 or more.
+    /// Win is blocked until the last reinforcement round has come, e.g. last entry 5 needs counter
+    /// 5 or more.
     /// </summary>
     private static bool CheckRein()
     {
         var cond = roomContainer.config.round_rein;
         if (cond != null)
         {
-            if (SingleObject<RoundCounter>.Instance.counter - 1 < cond[cond.Count() - 1])
+            if (SingleObject<RoundCounter>.Instance.counter < cond[cond.Count() - 1])
                 return false;
         }
         return true;

@@ -1,0 +1,71 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace DungeonChess.Tests
+{
+    public class BattleEndTests : System.IDisposable
+    {
+        public void Dispose()
+        {
+            Game.EndBattle();
+        }
+
+        private static void KillAllMonsters()
+        {
+            foreach (var m in Monster.AllMonster.ToList())
+            {
+                m.Dead = true;
+            }
+            Engine.Frame();
+        }
+
+        [Fact]
+        public void ClearingTheRoomWinsOnceTheLastReinforcementRoundHasComeAndTheResultLeadsOn()
+        {
+            Game.Battle("圣骑士");
+            Game.HeroTurn();
+            int last = Stage.roomContainer.config.round_rein.ToArray().Last();
+            SingleObject<RoundCounter>.Instance.counter = last - 1;
+            KillAllMonsters();
+            Assert.False(Stage.gameStop);
+
+            SingleObject<RoundCounter>.Instance.counter = last;
+            Engine.Frame();
+            Assert.True(Stage.gameStop);
+            Assert.True(Settlement.Instance.titleWin.activeSelf);
+
+            // After reading the result, leaving it goes home through the licence check, refused
+            // here.
+            Engine.Frames(60);
+            Settlement.Instance.OnClickOk();
+            for (int i = 0; i < 600 && SceneManager.GetActiveScene().name != "start"; i++)
+            {
+                Engine.Frame();
+            }
+            Assert.Equal("start", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void ReinforcementsArriveOnTheirRound()
+        {
+            Game.Battle("圣骑士");
+            int round = Stage.roomContainer.config.round_rein[0];
+            int before = Monster.AllMonster.Count;
+            for (int i = 0; i < 5000 && SingleObject<RoundCounter>.Instance.counter < round; i++)
+            {
+                var hero = Hero.AllHeros.FirstOrDefault(h => h.Recorder.Active);
+                if (hero != null && !RoundManager.MonsterTrun && !Hero.Moving && ClickLimit.AlowClick && !MsgBox.Instance.Show)
+                {
+                    hero.Acted = true;
+                    OnScene.Instance.E();
+                }
+                Engine.Frame();
+            }
+            Assert.Equal(round, SingleObject<RoundCounter>.Instance.counter);
+            Assert.Equal(before + 2, Monster.AllMonster.Count(m => !m.Dead));
+        }
+
+    }
+}
