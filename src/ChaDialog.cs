@@ -140,7 +140,8 @@ public class ChaDialog : MonoBehaviour
     {
         if (arg.x.Dead)
         {
-            // This path never clears playing; only HideContent does.
+            // Cleared as HideContent does, so the pump can start the next bubble.
+            playing = false;
             RemoveDialog();
             Destroy(gameObject);
             return;

@@ -434,18 +434,19 @@ public class Monster : Onto, ICharacter, ISuperTouchRecever, IRounder, ISearch {
         // Only orthogonally adjacent targets get the melee effect. Any other position returns
         // silently.
         byte seat;
+        // Seats as MelleEffect takes them: 上1 左2 下3 右4.
         if (MapGrid.NearDirection(this.BlowGrid, tar.BlowGrid) == Direction.left)
         {
-            seat = 1;
+            seat = 2;
         } else if (MapGrid.NearDirection(this.BlowGrid, tar.BlowGrid) == Direction.right)
         {
-            seat = 2;
+            seat = 4;
         } else if (MapGrid.NearDirection(this.BlowGrid, tar.BlowGrid) == Direction.under)
         {
             seat = 3;
         } else if(MapGrid.NearDirection(this.BlowGrid, tar.BlowGrid) == Direction.up)
         {
-            seat = 4;
+            seat = 1;
         } else
         {
             return;

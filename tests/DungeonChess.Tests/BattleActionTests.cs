@@ -177,5 +177,18 @@ namespace DungeonChess.Tests
             var dialog = Object.FindObjectOfType<ChaDialog>();
             Assert.Equal("前进！", dialog.text.text);
         }
+
+        [Fact]
+        public void TheNextDialogShowsWhenTheSpeakerOfTheShownOneDies()
+        {
+            var heros = Game.Battle("圣骑士", "游侠");
+            Game.HeroTurn();
+            ChaDialog.SetDialog(heros[0], "第一句");
+            ChaDialog.SetDialog(heros[1], "第二句");
+            Engine.Frames(5);
+            heros[0].Dead = true;
+            Engine.Frames(10);
+            Assert.Contains(InformData.Instance.GetComponentsInChildren<ChaDialog>(), d => d.text.text == "第二句");
+        }
     }
 }

@@ -69,3 +69,48 @@ namespace DungeonChess.Tests
 
     }
 }
+
+namespace DungeonChess.Tests
+{
+    public class TrapAndMeleeTests : System.IDisposable
+    {
+        public void Dispose()
+        {
+            Game.EndBattle();
+        }
+
+        [Fact]
+        public void ATrapHurtsWhoeverStepsOnItAndIsUsedUp()
+        {
+            var heros = Game.Battle("圣骑士");
+            var hero = heros[0];
+            var monster = Monster.AllMonster.First();
+            var grid = hero.BlowGrid.GetDistance(1, 1).First(g => g.IsEmpty && g.onto == null);
+            var trap = SuperResource.GetInstance("Organs").GetComponent<Organs>();
+            trap.Init(ConfigDataBase.GetData<OrgansConfig>("陷阱"), grid, hero);
+            float hp = monster.GetProperty(GameProperty.nhp);
+            monster.BlowGrid = grid;
+            // 10 physical, less the monster's defence
+            Assert.Equal(hp - (10 - monster.GetProperty(GameProperty.def)), monster.GetProperty(GameProperty.nhp));
+            Engine.Frames(30);
+            Assert.True(trap == null);
+        }
+
+        [Fact]
+        public void AMonstersSwingShowsOnTheSideOfItsTarget()
+        {
+            var heros = Game.Battle("圣骑士");
+            var hero = heros[0];
+            var monster = Monster.AllMonster.First();
+            // the monster stands right of the hero, so the hero is on its left
+            var right = hero.BlowGrid.GetDistance(1, 1).First(g => g.row == hero.BlowGrid.row && g.col == hero.BlowGrid.col + 1);
+            right.onto = null;
+            right.IsEmpty = true;
+            monster.BlowGrid = right;
+            monster.OnMelle(hero);
+            var sides = monster.melleEffect.nearEffectPos;
+            Assert.Equal(1, sides[(int)VectorDirection.左 - 1].childCount);
+            Assert.Equal(0, sides[(int)VectorDirection.上 - 1].childCount);
+        }
+    }
+}
