@@ -48,6 +48,24 @@ namespace DungeonChess.Tests
         }
 
         [Fact]
+        public void AnAwakeMonsterWalksUpAndStrikesOnItsTurn()
+        {
+            Game.Battle("圣骑士");
+            foreach (var m in Monster.AllMonster)
+            {
+                m.ForceWake();
+            }
+            var hero = Game.HeroTurn();
+            var places = Monster.AllMonster.ToDictionary(m => m, m => m.BlowGrid);
+            float hp = hero.GetProperty(GameProperty.nhp);
+            hero.Acted = true;
+            OnScene.Instance.E();
+            Game.HeroTurn();
+            Assert.Contains(Monster.AllMonster, m => m.BlowGrid != places[m] && MapGrid.Distance(m.BlowGrid, hero.BlowGrid) == 1);
+            Assert.True(hero.GetProperty(GameProperty.nhp) < hp);
+        }
+
+        [Fact]
         public void ReinforcementsArriveOnTheirRound()
         {
             Game.Battle("圣骑士");
