@@ -43,6 +43,27 @@ namespace DungeonChess.Tests
         }
 
         [Fact]
+        public void AShotFliesToItsTargetAndHurtsItWhenItLands()
+        {
+            Game.Battle("游侠");
+            var hero = Game.HeroTurn();
+            var monster = Monster.AllMonster.OrderBy(m => MapGrid.Distance(m.BlowGrid, hero.BlowGrid)).First();
+            monster.BlowGrid.Mode = Grid_Mode.Show;
+            monster.SetProperty(GameProperty.dodge, 0, false);
+            var shot = new ActiveSkill(ConfigDataBase.GetData<ActiveSkillConfig>("射击"), hero);
+            hero.SetProperty(GameProperty.nap, 200);
+            float hp = monster.GetProperty(GameProperty.nhp);
+            shot.Use(monster);
+            Engine.Frame();
+            var arrow = Object.FindObjectOfType<BulletLine>();
+            Assert.NotNull(arrow);
+            Assert.Equal(hp, monster.GetProperty(GameProperty.nhp));
+            Engine.Frames(60);
+            Assert.True(arrow == null);
+            Assert.True(monster.GetProperty(GameProperty.nhp) < hp);
+        }
+
+        [Fact]
         public void AHealRestoresAnAllysHealth()
         {
             Game.Battle("圣骑士");
