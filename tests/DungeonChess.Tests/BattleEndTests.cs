@@ -68,7 +68,9 @@ namespace DungeonChess.Tests
         [Fact]
         public void ReinforcementsArriveOnTheirRound()
         {
-            Game.Battle("圣骑士");
+            var heros = Game.Battle("圣骑士");
+            // the hero outlasts the rounds: blows do it no harm
+            heros[0].SetProperty(GameProperty.def, 1000, false);
             int round = Stage.roomContainer.config.round_rein[0];
             int before = Monster.AllMonster.Count;
             for (int i = 0; i < 5000 && SingleObject<RoundCounter>.Instance.counter < round; i++)
