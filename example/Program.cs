@@ -39,6 +39,22 @@ public static class StartSceneHost
 {
     public static void Build()
     {
+        BuildGameManager();
+        var start = new GameObject("StartScene");
+        start.SetActive(false);
+        var startScene = start.AddComponent<StartScene>();
+        var ver = new GameObject("verText");
+        ver.transform.SetParent(start.transform);
+        startScene.verText = ver.AddComponent<Text>();
+        start.SetActive(true);
+        new GameObject("Tip").AddComponent<Tip>();
+    }
+
+    /// <summary>
+    /// The GameManager the start scene holds (with BmobUnity beside it), kept across scenes: made once.
+    /// </summary>
+    public static void BuildGameManager()
+    {
         if (SingleGameObject<GameManager>.Instance == null)
         {
             var gm = new GameObject("GameManager");
@@ -50,14 +66,6 @@ public static class StartSceneHost
             manager.targetFrame = 30;
             gm.SetActive(true);
         }
-        var start = new GameObject("StartScene");
-        start.SetActive(false);
-        var startScene = start.AddComponent<StartScene>();
-        var ver = new GameObject("verText");
-        ver.transform.SetParent(start.transform);
-        startScene.verText = ver.AddComponent<Text>();
-        start.SetActive(true);
-        new GameObject("Tip").AddComponent<Tip>();
     }
 
     public static string VersionText()

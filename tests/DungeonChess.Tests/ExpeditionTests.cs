@@ -64,24 +64,39 @@ namespace DungeonChess.Tests
             Assert.Equal(new[] { task.fix_reward_count[0], task.fix_reward_count[1] }, counts);
         }
 
+        // A fresh task on the first board, opened for an expedition.
+        private static Home_PerTask OpenTask()
+        {
+            var broad = DataWare.broads[0];
+            broad.saver.tasks.Clear();
+            broad.saver.regTime = SuperTimer.Now;
+            broad.AddTask(ConfigDataBase.GetData<TaskConfig>("墓穴清扫"));
+            var perTask = FirstTask(broad);
+            perTask.OnClick();
+            Engine.Frame();
+            return perTask;
+        }
+
+        // The first hero of the roster, rested, chosen for the expedition.
+        private static Home_PerHero ChooseHero()
+        {
+            var hero = Home_Expedition.Instance.allHeroFramePos.GetComponentsInChildren<Home_PerHero>().First();
+            hero.heroData.actProperty[GameProperty.nenergy] = 3;
+            hero.OnClick();
+            return hero;
+        }
+
         [Fact]
         public void PreparingAnExpeditionSelectsHeroesBuysPotionsAndRatesIt()
         {
             Game.Home();
             DataWare.Money = 1000;
-            var broad = DataWare.broads[0];
-            broad.saver.tasks.Clear();
-            broad.saver.regTime = SuperTimer.Now;
-            broad.AddTask(ConfigDataBase.GetData<TaskConfig>("墓穴清扫"));
-            FirstTask(broad).OnClick();
-            Engine.Frame();
+            OpenTask();
             var exp = Home_Expedition.Instance;
             Assert.Equal(4, HomeManager.Instance.page);
             Assert.Equal(exp.taskConfig.max_hero, exp.emptyHeroFramePos.childCount);
 
-            var hero = exp.allHeroFramePos.GetComponentsInChildren<Home_PerHero>().First();
-            hero.heroData.actProperty[GameProperty.nenergy] = 3;
-            hero.OnClick();
+            var hero = ChooseHero();
             Assert.Same(exp.heroGoFramePos, hero.transform.parent);
             exp.pharmacyFrameSelect.GetComponentInChildren<Pharmacy>().OnClick();
             Engine.Frame();
@@ -94,24 +109,15 @@ namespace DungeonChess.Tests
         public void GoingSpendsEnergyTakesTheTaskAndHeadsForTheBattlefield()
         {
             Game.Home();
-            var broad = DataWare.broads[0];
-            broad.saver.tasks.Clear();
-            broad.saver.regTime = SuperTimer.Now;
-            broad.AddTask(ConfigDataBase.GetData<TaskConfig>("墓穴清扫"));
-            var perTask = FirstTask(broad);
-            var saver = perTask.saver;
-            perTask.OnClick();
-            Engine.Frame();
+            var saver = OpenTask().saver;
             var exp = Home_Expedition.Instance;
-            var hero = exp.allHeroFramePos.GetComponentsInChildren<Home_PerHero>().First();
-            hero.heroData.actProperty[GameProperty.nenergy] = 3;
-            hero.OnClick();
+            var hero = ChooseHero();
             exp.GO();
             // fewer heroes than slots: the player confirms
             MsgBox.Instance.Ok();
             Engine.Frames(3);
             Assert.Equal(2, hero.heroData.actProperty[GameProperty.nenergy]);
-            Assert.DoesNotContain(saver, broad.saver.tasks);
+            Assert.DoesNotContain(saver, DataWare.broads[0].saver.tasks);
             // The switch to the battlefield passes the licence check first; refused here, it
             // ends back at the start.
             for (int i = 0; i < 600 && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "start"; i++)
@@ -125,16 +131,9 @@ namespace DungeonChess.Tests
         public void AutoResolveWinsWhenTheDrawIsUnderTheRate()
         {
             Game.Home();
-            var broad = DataWare.broads[0];
-            broad.saver.tasks.Clear();
-            broad.saver.regTime = SuperTimer.Now;
-            broad.AddTask(ConfigDataBase.GetData<TaskConfig>("墓穴清扫"));
-            FirstTask(broad).OnClick();
-            Engine.Frame();
+            OpenTask();
             var exp = Home_Expedition.Instance;
-            var hero = exp.allHeroFramePos.GetComponentsInChildren<Home_PerHero>().First();
-            hero.heroData.actProperty[GameProperty.nenergy] = 3;
-            hero.OnClick();
+            ChooseHero();
             Engine.Frame();
             int rate = int.Parse(exp.successRate.text.Split(' ')[1].TrimEnd('%'));
             UnityEngine.Random.InitState(7);

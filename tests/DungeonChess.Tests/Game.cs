@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using cn.bmob.api;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
@@ -30,18 +29,8 @@ namespace DungeonChess.Tests
             {
                 SuperResource.LoadAsync();
             }
-            if (SingleGameObject<GameManager>.Instance == null)
-            {
-                // The start scene's GameManager, kept across scenes, with its inspector values.
-                var gm = new GameObject("GameManager");
-                gm.SetActive(false);
-                gm.AddComponent<BmobUnity>();
-                var manager = gm.AddComponent<GameManager>();
-                manager.keyVersion = "1.0";
-                manager.money = 1000;
-                manager.saveIndex = 1;
-                gm.SetActive(true);
-            }
+            // the start scene's GameManager, kept across scenes
+            StartSceneHost.BuildGameManager();
         }
 
         /// <summary>

@@ -7,16 +7,17 @@ namespace DungeonChess.Tests
 {
     public class StartTests
     {
+        private static readonly UnityAction<Scene, LoadSceneMode> build = (s, m) =>
+        {
+            if (s.name == "start")
+            {
+                StartSceneHost.Build();
+            }
+        };
+
         [Fact]
         public void TheTapRunsTheStartPathToTheLicenceRefusal()
         {
-            UnityAction<Scene, LoadSceneMode> build = (s, m) =>
-            {
-                if (s.name == "start")
-                {
-                    StartSceneHost.Build();
-                }
-            };
             Game.EndBattle();
             SceneManager.sceneLoaded += build;
             SceneManager.LoadScene("start");
@@ -41,13 +42,6 @@ namespace DungeonChess.Tests
         [Fact]
         public void EveryTapRunsTheSwitchButErrorsAreTippedOnce()
         {
-            UnityAction<Scene, LoadSceneMode> build = (s, m) =>
-            {
-                if (s.name == "start")
-                {
-                    StartSceneHost.Build();
-                }
-            };
             Game.EndBattle();
             SceneManager.sceneLoaded += build;
             SceneManager.LoadScene("start");
