@@ -27,6 +27,25 @@ namespace DungeonChess.Tests
         }
 
         [Fact]
+        public void MonstersSetUpWithoutErrors()
+        {
+            int errors = 0;
+            System.Action<SuperTimer.ErrorLog> count = log => errors++;
+            SuperTimer.OnError += count;
+            try
+            {
+                Game.Battle("圣骑士", "游侠");
+                Engine.Frames(5);
+            }
+            finally
+            {
+                SuperTimer.OnError -= count;
+            }
+            // each monster's first alert check waits until it stands on a grid
+            Assert.Equal(0, errors);
+        }
+
+        [Fact]
         public void TheFirstTurnGoesToAUnitAndTheActionBarShowsWhoComesNext()
         {
             Game.Battle("圣骑士", "游侠");
