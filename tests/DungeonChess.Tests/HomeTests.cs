@@ -152,5 +152,29 @@ namespace DungeonChess.Tests
             Assert.Equal(lv + 1, hero.actProperty[GameProperty.lv]);
             Assert.All(hero.stones, s => Assert.Null(s));
         }
+
+        [Fact]
+        public void ReplacingASocketedStoneAsksFirstThenSwapsIt()
+        {
+            Game.Home();
+            var hero = Paladin;
+            var first = Item.Creat(ConfigDataBase.GetData<ItemConfig>("维生素A1"));
+            var second = Item.Creat(ConfigDataBase.GetData<ItemConfig>("维生素A1"));
+            HomeManager.Instance.ShowHeroInform(hero);
+            Engine.Frames(3);
+            var slot = Home_HeroInfrom.Instance.stones[2];
+            slot.SetItem(first);
+            slot.OnClick();
+            Engine.Frame();
+            var offered = Home_ItemSelect.Instance.itemPos.GetComponentsInChildren<ItemGoWithInfrom>();
+            // the stone in the slot is listed first, then the warehouse's
+            offered.Last().OnClick();
+            Assert.True(MsgBox.Instance.Show);
+            MsgBox.Instance.Ok();
+            Engine.Frames(3);
+            Assert.Equal(second.config, hero.stones[2].config);
+            Assert.NotSame(first, slot.item);
+            hero.RemoveStone(2);
+        }
     }
 }
