@@ -64,6 +64,28 @@ namespace DungeonChess.Tests
         }
 
         [Fact]
+        public void ALaserBeamsToItsTargetHurtsItAndGoesOut()
+        {
+            Game.Battle("游侠");
+            var hero = Game.HeroTurn();
+            var monster = Monster.AllMonster.OrderBy(m => MapGrid.Distance(m.BlowGrid, hero.BlowGrid)).First();
+            monster.BlowGrid.Mode = Grid_Mode.Show;
+            monster.SetProperty(GameProperty.dodge, 0, false);
+            var beam = new ActiveSkill(ConfigDataBase.GetData<ActiveSkillConfig>("激光"), hero);
+            hero.SetProperty(GameProperty.nap, 200);
+            float hp = monster.GetProperty(GameProperty.nhp);
+            beam.Use(monster);
+            Engine.Frame();
+            var laser = Object.FindObjectOfType<Laser>();
+            Assert.NotNull(laser);
+            Assert.True(laser.loop.activeSelf);
+            Assert.True(monster.GetProperty(GameProperty.nhp) < hp);
+            // the keeper puts the beam out, then removes it once its time is up
+            Engine.Frames(150);
+            Assert.True(laser == null);
+        }
+
+        [Fact]
         public void AHealRestoresAnAllysHealth()
         {
             Game.Battle("圣骑士");
