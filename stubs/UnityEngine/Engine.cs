@@ -87,6 +87,7 @@ namespace UnityEngine
 
         internal static void Added(Component c)
         {
+            if (c is Animator) ((Animator)c).PlayDefault();
             MonoBehaviour b = c as MonoBehaviour;
             if (b == null) return;
             live[b] = new State();

@@ -40,13 +40,27 @@ namespace UnityEngine
 
     /// <summary>
     /// Holds its parameters. No clip plays: a state that a bool turns on ends at the next frame, when
-    /// the controller's state behaviours (listed in the description) get OnStateExit.
+    /// the controller's state behaviours (listed in the description) get OnStateExit; the default
+    /// clip's events (method names, listed in the description) reach the object's scripts at the
+    /// frame after it appears.
     /// </summary>
     public class Animator : Behaviour
     {
         private readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         public float speed = 1;
         public List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
+        public List<string> events = new List<string>();
+
+        internal void PlayDefault()
+        {
+            if (events.Count == 0) return;
+            Engine.Later(0, () =>
+            {
+                if (this == null) return;
+                foreach (string e in events)
+                    foreach (MonoBehaviour b in GetComponents<MonoBehaviour>()) Engine.Send(b, e);
+            });
+        }
 
         public void SetBool(string name, bool value)
         {

@@ -60,6 +60,8 @@ namespace DungeonChess.Tests
             Assert.Equal(hp, monster.GetProperty(GameProperty.nhp));
             Engine.Frames(60);
             Assert.True(arrow == null);
+            // the hit explodes where the arrow lands and deals the damage at its peak
+            Assert.NotNull(monster.GetComponentInChildren<Explode>());
             Assert.True(monster.GetProperty(GameProperty.nhp) < hp);
         }
 
