@@ -42,18 +42,26 @@ namespace DungeonChess.Tests
             Assert.True(monster.GetProperty(GameProperty.nhp) < hp);
         }
 
-        [Fact]
-        public void AShotFliesToItsTargetAndHurtsItWhenItLands()
+        // The ranger's turn: a ranged skill used on the nearest monster, shown and unable to dodge.
+        // Returns the monster's health before the shot.
+        private static float RangedShot(string skill, out Monster monster)
         {
             Game.Battle("游侠");
             var hero = Game.HeroTurn();
-            var monster = Monster.AllMonster.OrderBy(m => MapGrid.Distance(m.BlowGrid, hero.BlowGrid)).First();
+            monster = Monster.AllMonster.OrderBy(m => MapGrid.Distance(m.BlowGrid, hero.BlowGrid)).First();
             monster.BlowGrid.Mode = Grid_Mode.Show;
             monster.SetProperty(GameProperty.dodge, 0, false);
-            var shot = new ActiveSkill(ConfigDataBase.GetData<ActiveSkillConfig>("射击"), hero);
             hero.SetProperty(GameProperty.nap, 200);
             float hp = monster.GetProperty(GameProperty.nhp);
-            shot.Use(monster);
+            new ActiveSkill(ConfigDataBase.GetData<ActiveSkillConfig>(skill), hero).Use(monster);
+            return hp;
+        }
+
+        [Fact]
+        public void AShotFliesToItsTargetAndHurtsItWhenItLands()
+        {
+            Monster monster;
+            float hp = RangedShot("射击", out monster);
             Engine.Frame();
             var arrow = Object.FindObjectOfType<BulletLine>();
             Assert.NotNull(arrow);
@@ -68,15 +76,8 @@ namespace DungeonChess.Tests
         [Fact]
         public void ALaserBeamsToItsTargetHurtsItAndGoesOut()
         {
-            Game.Battle("游侠");
-            var hero = Game.HeroTurn();
-            var monster = Monster.AllMonster.OrderBy(m => MapGrid.Distance(m.BlowGrid, hero.BlowGrid)).First();
-            monster.BlowGrid.Mode = Grid_Mode.Show;
-            monster.SetProperty(GameProperty.dodge, 0, false);
-            var beam = new ActiveSkill(ConfigDataBase.GetData<ActiveSkillConfig>("激光"), hero);
-            hero.SetProperty(GameProperty.nap, 200);
-            float hp = monster.GetProperty(GameProperty.nhp);
-            beam.Use(monster);
+            Monster monster;
+            float hp = RangedShot("激光", out monster);
             Engine.Frame();
             var laser = Object.FindObjectOfType<Laser>();
             Assert.NotNull(laser);
