@@ -10,7 +10,8 @@ namespace UnityEngine
 {
     public static class Engine
     {
-        private class State { public bool awoken, started; }
+        // enabled: OnEnable was sent and OnDisable not since, so a behaviour gets each once per change.
+        private class State { public bool awoken, started, enabled; }
 
         private static readonly Dictionary<MonoBehaviour, State> live = new Dictionary<MonoBehaviour, State>();
         private static readonly List<MonoBehaviour> order = new List<MonoBehaviour>();
@@ -79,12 +80,6 @@ namespace UnityEngine
             timers.Add(new KeyValuePair<float, Action>(Time.time + seconds, action));
         }
 
-        internal static bool Awoken(Behaviour b)
-        {
-            State s;
-            return b is MonoBehaviour && live.TryGetValue((MonoBehaviour)b, out s) && s.awoken;
-        }
-
         internal static void Added(Component c)
         {
             if (c is Animator) ((Animator)c).PlayDefault();
@@ -103,7 +98,16 @@ namespace UnityEngine
                 s.awoken = true;
                 Send(b, "Awake");
             }
-            if (b.enabled && live.ContainsKey(b) && b.gameObject.activeInHierarchy) Send(b, "OnEnable");
+            if (b.enabled && b.gameObject.activeInHierarchy) Enable(b, true);
+        }
+
+        /// <summary>Sends OnEnable or OnDisable where the behaviour's state changes.</summary>
+        internal static void Enable(MonoBehaviour b, bool value)
+        {
+            State s;
+            if (!live.TryGetValue(b, out s) || !s.awoken || s.enabled == value) return;
+            s.enabled = value;
+            Send(b, value ? "OnEnable" : "OnDisable");
         }
 
         internal static void Removed(Component c)
@@ -111,7 +115,7 @@ namespace UnityEngine
             MonoBehaviour b = c as MonoBehaviour;
             State s;
             if (b == null || !live.TryGetValue(b, out s)) return;
-            if (s.awoken && b.enabled && b.gameObject.activeInHierarchy) Send(b, "OnDisable");
+            Enable(b, false);
             StopCoroutines(b);
             live.Remove(b);
             order.Remove(b);
@@ -126,7 +130,7 @@ namespace UnityEngine
                 if (active) Wake(b);
                 else
                 {
-                    if (live[b].awoken && b.enabled) Send(b, "OnDisable");
+                    Enable(b, false);
                     StopCoroutines(b);
                 }
             }

@@ -145,9 +145,10 @@ namespace UnityEngine
         /// <summary>Puts a copied tree into the scene: its behaviours awake, as Instantiate does.</summary>
         internal void Register()
         {
-            All.Add(this);
-            foreach (Component c in components.Skip(1).ToList()) Engine.Added(c);
-            foreach (Transform child in transform.children.ToList()) child.gameObject.Register();
+            // The whole tree is in the scene before any Awake; what an Awake makes is registered by its own Instantiate.
+            List<GameObject> tree = GetComponentsInChildren<Transform>(true).Select(t => t.gameObject).ToList();
+            All.AddRange(tree);
+            foreach (GameObject go in tree) foreach (Component c in go.components.Skip(1).ToList()) Engine.Added(c);
         }
 
         internal void RemoveComponent(Component c)
@@ -240,8 +241,7 @@ namespace UnityEngine
             {
                 if (_enabled == value) return;
                 _enabled = value;
-                if (gameObject != null && gameObject.activeInHierarchy && Engine.Awoken(this))
-                    Engine.Send((MonoBehaviour)this, value ? "OnEnable" : "OnDisable");
+                if (this is MonoBehaviour && gameObject != null && gameObject.activeInHierarchy) Engine.Enable((MonoBehaviour)this, value);
             }
         }
 

@@ -4,9 +4,24 @@ using Xunit;
 
 // The engine stand-in keeps one scene in static state, so tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+// A test fails where the engine logged an exception during it.
+[assembly: DungeonChess.Tests.NoEngineErrors]
 
 namespace DungeonChess.Tests
 {
+    public class NoEngineErrorsAttribute : Xunit.Sdk.BeforeAfterTestAttribute
+    {
+        public override void Before(System.Reflection.MethodInfo test)
+        {
+            Engine.Errors.Clear();
+        }
+
+        public override void After(System.Reflection.MethodInfo test)
+        {
+            Assert.Empty(Engine.Errors);
+        }
+    }
+
     public class EngineTests
     {
         [Fact]

@@ -38,11 +38,14 @@ namespace DungeonChess.Tests
         public void EachPrefabLoadsWithItsComponentAndItsReferencesBound(string name, string component)
         {
             Game.Ready();
-            var go = SuperResource.GetInstance(name);
+            // made under an inactive holder, so a view the game would Init never wakes half-made
+            var holder = new GameObject("holder");
+            holder.SetActive(false);
+            var prefab = SuperResource.GetObject(name);
+            var go = Object.Instantiate(prefab, holder.transform);
             var main = go.GetComponents<Component>();
             Assert.Contains(main, c => c.GetType().Name == component);
             // Every object reference a component holds points into the copy, never at the prefab.
-            var prefab = SuperResource.GetObject(name);
             foreach (var c in go.GetComponentsInChildren<MonoBehaviour>(true))
             {
                 foreach (var f in c.GetType().GetFields())
@@ -55,6 +58,7 @@ namespace DungeonChess.Tests
                 }
             }
             Assert.True(prefab != go);
+            Object.DestroyImmediate(holder);
         }
     }
 }

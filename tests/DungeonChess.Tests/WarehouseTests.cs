@@ -96,6 +96,28 @@ namespace DungeonChess.Tests
         }
 
         [Fact]
+        public void ARebuiltItemPageHoldsEachSlotOnceAndADropLandsInALiveSlot()
+        {
+            Game.Home();
+            var stone = Item.Creat(ConfigDataBase.GetData<ItemConfig>("维生素A1"));
+            for (int i = 0; i < 3; i++)
+            {
+                HomeManager.Instance.Switch(0);
+                HomeManager.Instance.Switch(5);
+                Engine.Frame();
+            }
+            var receivers = SuperDragReceiver.allReceivers;
+            Assert.Equal(receivers.Count, receivers.Distinct().Count());
+            Assert.DoesNotContain(receivers, r => r == null);
+
+            var cell = Warehouse.Instance.GetComponentsInChildren<ItemInWare>().Single(e => e.item == stone);
+            var target = Warehouse.Instance.itemGridPos.GetComponentsInChildren<SuperDragReceiver>().Last();
+            target.transform.position = new Vector3(500, 500, 0);
+            Drag(cell.GetComponent<SuperDrag>(), new Vector2(500, 500));
+            Assert.Same(target.transform, cell.transform.parent);
+        }
+
+        [Fact]
         public void OneClickSellSellsTheLowRankStones()
         {
             Game.Home();
