@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: pointer event data and the drag handler interfaces.
+// Stand-in for the Unity engine: pointer event data and the click and drag handler interfaces.
 namespace UnityEngine.EventSystems
 {
     public class PointerEventData
@@ -6,6 +6,11 @@ namespace UnityEngine.EventSystems
         public Vector2 position;
         public Vector2 pressPosition;
         public Vector2 delta;
+    }
+
+    public interface IPointerClickHandler
+    {
+        void OnPointerClick(PointerEventData eventData);
     }
 
     public interface IBeginDragHandler

@@ -19,13 +19,17 @@ namespace UnityEngine.Events
     {
         public Object target;
         public string methodName;
+        /// <summary>A fixed argument, as the inspector gives one; null passes the event's own arguments.</summary>
+        public string argument;
 
         internal void Invoke(object[] args)
         {
             if (target == null) return;
+            if (argument != null) args = new object[] { argument };
             MethodInfo m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 .FirstOrDefault(x => x.Name == methodName && x.GetParameters().Length == args.Length);
             if (m == null) throw new MissingMethodException(target.GetType().Name, methodName);
+            if (argument != null) args[0] = Convert.ChangeType(argument, m.GetParameters()[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture);
             m.Invoke(target, args);
         }
     }

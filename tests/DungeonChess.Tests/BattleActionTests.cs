@@ -136,7 +136,7 @@ namespace DungeonChess.Tests
             var hero = Game.HeroTurn();
             hero.SetProperty(GameProperty.nhp, -50);
             float hp = hero.GetProperty(GameProperty.nhp);
-            PharmacyBar.Instance.addPos.GetComponentInChildren<Pharmacy>().OnClick();
+            Game.Press(PharmacyBar.Instance.addPos.GetComponentInChildren<Pharmacy>());
             Assert.Equal(hp + 30, hero.GetProperty(GameProperty.nhp));
             Assert.Equal(1, DataWare.PharmacyDic.Values.Single());
         }
@@ -160,25 +160,54 @@ namespace DungeonChess.Tests
             Game.Battle("圣骑士", "游侠");
             var hero = Game.HeroTurn();
             hero.Acted = true;
-            OnScene.Instance.E();
+            Game.Press(OnScene.Instance, "endTurn");
             Assert.False(hero.Recorder.Active);
+        }
+
+        [Fact]
+        public void TheButtonsTakeNoTapDuringTheMonsterTurn()
+        {
+            Game.Battle("圣骑士");
+            foreach (var m in Monster.AllMonster)
+            {
+                m.ForceWake();
+            }
+            Game.HeroTurn().Acted = true;
+            Game.Press(OnScene.Instance, "endTurn");
+            for (int i = 0; i < 300 && !RoundManager.MonsterTrun; i++)
+            {
+                Engine.Frame();
+            }
+            Assert.True(RoundManager.MonsterTrun);
+            Game.Press(OnScene.Instance, "surrender");
+            Assert.False(MsgBox.Instance.Show);
         }
 
         [Fact]
         public void AForcedWinPaysTheGoldAndASurrenderLosesAfterConfirming()
         {
-            Game.Battle("圣骑士");
-            Game.HeroTurn();
-            int money = DataWare.Money;
-            Stage.Cheating_Win();
-            Assert.True(Settlement.Instance.titleWin.activeSelf);
-            Assert.Equal(money + ConfigDataBase.GetData<TaskConfig>(1).gold_reward, DataWare.Money);
+            // the force win button shows under the test control only
+            GameManager.Instance.testControl = true;
+            try
+            {
+                Game.Battle("圣骑士");
+                Game.HeroTurn();
+                int money = DataWare.Money;
+                Game.Press(UnityEngine.Object.FindObjectOfType<ForceWinButton>());
+                Assert.True(Settlement.Instance.titleWin.activeSelf);
+                Assert.Equal(money + ConfigDataBase.GetData<TaskConfig>(1).gold_reward, DataWare.Money);
+            }
+            finally
+            {
+                GameManager.Instance.testControl = false;
+            }
 
             Game.Battle("圣骑士");
             Game.HeroTurn();
-            Stage.Cheating_Lost();
+            Assert.Null(UnityEngine.Object.FindObjectOfType<ForceWinButton>());
+            Game.Press(OnScene.Instance, "surrender");
             Assert.False(Settlement.Instance.Show);
-            MsgBox.Instance.Ok();
+            Game.Press(MsgBox.Instance, "contaniner/ok");
             Engine.Frames(3);
             Assert.True(Settlement.Instance.titleLoss.activeSelf);
             Assert.True(Stage.gameStop);

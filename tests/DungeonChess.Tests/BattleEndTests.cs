@@ -39,7 +39,7 @@ namespace DungeonChess.Tests
             // After reading the result, leaving it goes home through the licence check, refused
             // here.
             Engine.Frames(60);
-            Settlement.Instance.OnClickOk();
+            Game.Press(Settlement.Instance, "content/ok");
             for (int i = 0; i < 600 && SceneManager.GetActiveScene().name != "start"; i++)
             {
                 Engine.Frame();
@@ -59,7 +59,7 @@ namespace DungeonChess.Tests
             var places = Monster.AllMonster.ToDictionary(m => m, m => m.BlowGrid);
             float hp = hero.GetProperty(GameProperty.nhp);
             hero.Acted = true;
-            OnScene.Instance.E();
+            Game.Press(OnScene.Instance, "endTurn");
             Game.HeroTurn();
             Assert.Contains(Monster.AllMonster, m => m.BlowGrid != places[m] && MapGrid.Distance(m.BlowGrid, hero.BlowGrid) == 1);
             Assert.True(hero.GetProperty(GameProperty.nhp) < hp);
@@ -79,7 +79,7 @@ namespace DungeonChess.Tests
                 if (hero != null && !RoundManager.MonsterTrun && !Hero.Moving && ClickLimit.AlowClick && !MsgBox.Instance.Show)
                 {
                     hero.Acted = true;
-                    OnScene.Instance.E();
+                    Game.Press(OnScene.Instance, "endTurn");
                 }
                 Engine.Frame();
             }

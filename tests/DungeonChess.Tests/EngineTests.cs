@@ -42,7 +42,7 @@ namespace DungeonChess.Tests
             var item = Object.Instantiate(prefab).GetComponent<TxtItem>();
             bool clicked = false;
             item.Init("撤退", () => clicked = true);
-            item.OnClick();
+            Game.Press(item);
 
             Assert.True(clicked);
             Assert.Equal("撤退", item.transform.Find("label").GetComponent<UnityEngine.UI.Text>().text);

@@ -15,15 +15,14 @@ namespace DungeonChess.Tests
 
         private static Home_PerBoard Board()
         {
-            HomeManager.Instance.Switch(3);
+            Game.Press(Home_Main.Instance, "boards");
             Engine.Frame();
             return Home_Broad_Manager.Instance.GetComponentsInChildren<Home_PerBoard>().Single();
         }
 
-        private static Home_PerTask FirstTask(Broad broad)
+        private static Home_PerTask FirstTask()
         {
-            HomeManager.Instance.Switch(6);
-            Home_Task_Manager.Instance.Init(broad);
+            Game.Press(Board());
             // the rows of an earlier list go at the end of the frame
             Engine.Frame();
             return Home_Task_Manager.Instance.taskPos.GetComponentsInChildren<Home_PerTask>().First();
@@ -71,8 +70,8 @@ namespace DungeonChess.Tests
             broad.saver.tasks.Clear();
             broad.saver.regTime = SuperTimer.Now;
             broad.AddTask(ConfigDataBase.GetData<TaskConfig>("墓穴清扫"));
-            var perTask = FirstTask(broad);
-            perTask.OnClick();
+            var perTask = FirstTask();
+            Game.Press(perTask);
             Engine.Frame();
             return perTask;
         }
@@ -82,7 +81,7 @@ namespace DungeonChess.Tests
         {
             var hero = Home_Expedition.Instance.allHeroFramePos.GetComponentsInChildren<Home_PerHero>().First();
             hero.heroData.actProperty[GameProperty.nenergy] = 3;
-            hero.OnClick();
+            Game.Press(hero);
             return hero;
         }
 
@@ -98,7 +97,7 @@ namespace DungeonChess.Tests
 
             var hero = ChooseHero();
             Assert.Same(exp.heroGoFramePos, hero.transform.parent);
-            exp.pharmacyFrameSelect.GetComponentInChildren<Pharmacy>().OnClick();
+            Game.Press(exp.pharmacyFrameSelect.GetComponentInChildren<Pharmacy>());
             Engine.Frame();
             Assert.Equal(1, DataWare.PharmacyDic.Values.Sum());
             Assert.Equal(1000 - 20, HomeManager.Instance.Money);
@@ -112,9 +111,10 @@ namespace DungeonChess.Tests
             var saver = OpenTask().saver;
             var exp = Home_Expedition.Instance;
             var hero = ChooseHero();
-            exp.GO();
+            Engine.Frame();
+            Game.Press(exp.expeditionButton);
             // fewer heroes than slots: the player confirms
-            MsgBox.Instance.Ok();
+            Game.Press(MsgBox.Instance, "contaniner/ok");
             Engine.Frames(3);
             Assert.Equal(2, hero.heroData.actProperty[GameProperty.nenergy]);
             Assert.DoesNotContain(saver, DataWare.broads[0].saver.tasks);
@@ -128,23 +128,60 @@ namespace DungeonChess.Tests
         }
 
         [Fact]
-        public void AutoResolveWinsWhenTheDrawIsUnderTheRate()
+        public void AutoResolveTakesOnlyARateAboveHalfAndWinsWhenTheDrawIsUnderIt()
+        {
+            Game.Home();
+            var ranger = HeroData.Creat(ConfigDataBase.GetData<HeroConfig>("游侠"));
+            DataWare.AddHero(ranger);
+            var paladin = DataWare.heroDatas[0];
+            paladin.actProperty[GameProperty.lv] = 1;
+            try
+            {
+                var saver = OpenTask().saver;
+                var exp = Home_Expedition.Instance;
+                // no hero chosen, then one new hero (15 percent): the button takes no tap
+                Game.Press(exp.appointedButton);
+                ChooseHero();
+                Engine.Frame();
+                Assert.Equal("text_success 15%", exp.successRate.text);
+                Game.Press(exp.appointedButton);
+                Assert.False(Settlement.Instance.Show);
+                Assert.Contains(saver, DataWare.broads[0].saver.tasks);
+
+                // two heroes that cleared it twice, one two levels above it: (0.3 + 0.1 + 0.3 + 0.3 + 0.1) / 2
+                paladin.saver.clearTaskCount[exp.taskConfig.key] = 2;
+                ranger.saver.clearTaskCount[exp.taskConfig.key] = 2;
+                ranger.actProperty[GameProperty.lv] = 3;
+                Game.Press(exp.allHeroFramePos.GetComponentsInChildren<Home_PerHero>().Single(h => h.heroData == ranger));
+                Engine.Frame();
+                Assert.Equal("text_success 55%", exp.successRate.text);
+                UnityEngine.Random.InitState(7);
+                float draw = UnityEngine.Random.Range(0f, 1f);
+                UnityEngine.Random.InitState(7);
+                int money = DataWare.Money;
+                Game.Press(exp.appointedButton);
+                bool won = draw < 0.55f;
+                Assert.True(Settlement.Instance.Show);
+                Assert.Equal(won, Settlement.Instance.titleWin.activeSelf);
+                Assert.Equal(money + (won ? exp.taskConfig.gold_reward : 0), DataWare.Money);
+            }
+            finally
+            {
+                paladin.saver.clearTaskCount.Clear();
+                DataWare.heroDatas.Remove(ranger);
+            }
+        }
+
+        [Fact]
+        public void TheHardModeTriggerTurnsTheTasksModeOnAndOff()
         {
             Game.Home();
             OpenTask();
             var exp = Home_Expedition.Instance;
-            ChooseHero();
-            Engine.Frame();
-            int rate = int.Parse(exp.successRate.text.Split(' ')[1].TrimEnd('%'));
-            UnityEngine.Random.InitState(7);
-            float draw = UnityEngine.Random.Range(0f, 1f);
-            UnityEngine.Random.InitState(7);
-            int money = DataWare.Money;
-            exp.GO2();
-            bool won = draw < rate / 100f;
-            Assert.True(Settlement.Instance.Show);
-            Assert.Equal(won, Settlement.Instance.titleWin.activeSelf);
-            Assert.Equal(money + (won ? exp.taskConfig.gold_reward : 0), DataWare.Money);
+            Game.Press(exp.trigger);
+            Assert.True(DataWare.CheckDiffMode(exp.taskConfig));
+            Game.Press(exp.trigger);
+            Assert.False(DataWare.CheckDiffMode(exp.taskConfig));
         }
     }
 }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 
 namespace DungeonChess.Tests
@@ -89,6 +90,28 @@ namespace DungeonChess.Tests
         }
 
         /// <summary>
+        /// Raises the star level as won emergency tasks do (DataWare.StarLevelUp), runs the body, then
+        /// keeps the first board alone again, so the next test starts at star level 1.
+        /// </summary>
+        public static void AtStarLevel(int level, Action body)
+        {
+            var first = DataWare.broads[0];
+            while (DataWare.StarLevel < level)
+            {
+                DataWare.StarLevelUp(DataWare.broads.Last().config);
+            }
+            try
+            {
+                body();
+            }
+            finally
+            {
+                DataWare.broads.Clear();
+                DataWare.AddBroad(first);
+            }
+        }
+
+        /// <summary>
         /// A tap on the screen where a world point shows, as the player's finger gives it.
         /// </summary>
         public static void Tap(Vector3 world, int holdFrames = 1)
@@ -101,6 +124,19 @@ namespace DungeonChess.Tests
             }
             Input.SetMouse(screen, false);
             Engine.Frame();
+        }
+
+        /// <summary>
+        /// A tap on a UI control (the owner's object, or its child at path), as the engine's event
+        /// system gives it: to the click handlers there that are active and enabled.
+        /// </summary>
+        public static void Press(Component owner, string path = null)
+        {
+            var go = path == null ? owner.gameObject : owner.transform.Find(path).gameObject;
+            foreach (var handler in go.GetComponents<MonoBehaviour>().Where(b => b.isActiveAndEnabled).OfType<IPointerClickHandler>())
+            {
+                handler.OnPointerClick(new PointerEventData());
+            }
         }
 
         /// <summary>

@@ -18,7 +18,7 @@ namespace DungeonChess.Tests
             Game.Home();
             var home = HomeManager.Instance;
             home.budget = 5;
-            home.Switch(5);
+            Game.Press(Home_Main.Instance, "warehouse");
             Engine.Frame();
             Assert.Equal((DataWare.Money + 5).ToString(), home.money.text);
             Assert.True(Warehouse.Instance.gameObject.activeSelf);
@@ -30,7 +30,7 @@ namespace DungeonChess.Tests
         public void TheHeroListShowsOwnedHeroesByLevelAndOthersLocked()
         {
             Game.Home();
-            HomeManager.Instance.Switch(1);
+            Game.Press(Home_Main.Instance, "heroes");
             Engine.Frame();
             var entries = Home_AllHero.Instance.GetComponentsInChildren<Home_PerHero>();
             Assert.Equal(ConfigDataBase.GetDataList<HeroConfig>().Count, entries.Length);
@@ -65,7 +65,7 @@ namespace DungeonChess.Tests
             int price = ParameterConfig.Data.hero_active_cost[DataWare.heroDatas.Count];
             HomeManager.Instance.ShowHeroInform(ranger);
             Engine.Frames(2);
-            Home_HeroInfrom.Instance.OnActive();
+            Game.Press(Home_HeroInfrom.Instance.activeButton);
             Assert.Equal(money - price, DataWare.Money);
             var owned = DataWare.heroDatas.Single(h => h.config == ranger);
             Assert.Equal(1, owned.actProperty[GameProperty.lv]);
@@ -81,8 +81,8 @@ namespace DungeonChess.Tests
             HomeManager.Instance.ShowHeroInform(hero);
             Engine.Frames(3);
             var slash = Home_HeroInfrom.Instance.skillInformPos.GetComponentsInChildren<SkillInform>().First();
-            slash.OnClick();
-            MsgBox.Instance.Ok();
+            Game.Press(slash);
+            Game.Press(MsgBox.Instance, "contaniner/ok");
             Engine.Frames(3);
             Assert.Contains(ConfigDataBase.GetData<ActiveSkillConfig>("斩击2"), hero.activeSkills);
             Assert.DoesNotContain(ConfigDataBase.GetData<ActiveSkillConfig>("斩击"), hero.activeSkills);
@@ -98,20 +98,28 @@ namespace DungeonChess.Tests
             HomeManager.Instance.ShowHeroInform(hero);
             Engine.Frames(3);
             var toughness = Home_HeroInfrom.Instance.skillInformPos.GetComponentsInChildren<SkillInform>().Last();
-            toughness.OnClick();
-            MsgBox.Instance.Ok();
+            Game.Press(toughness);
+            Game.Press(MsgBox.Instance, "contaniner/ok");
             Engine.Frames(3);
             Assert.Contains(ConfigDataBase.GetData<PassiveSkillConfig>("坚韧"), hero.passiveSkills);
             Assert.Equal(0, hero.saver.skillPoint);
 
-            // get_sp_level is 1, 3, 5, 7, 9: a level 9 hero has reached all five.
-            hero.actProperty[GameProperty.lv] = 9;
-            Home_HeroInfrom.Instance.SkillReset();
-            Assert.Equal(5, hero.saver.skillPoint);
-            Assert.Empty(hero.passiveSkills);
-            hero.actProperty[GameProperty.lv] = 1;
-            Home_HeroInfrom.Instance.SkillReset();
-            Assert.Equal(1, hero.saver.skillPoint);
+            // the reset opens at star level active_reset (2)
+            Game.Press(Home_HeroInfrom.Instance.resetButton);
+            Assert.Equal(0, hero.saver.skillPoint);
+            Game.AtStarLevel(2, () =>
+            {
+                HomeManager.Instance.ShowHeroInform(hero);
+                Engine.Frames(3);
+                // get_sp_level is 1, 3, 5, 7, 9: a level 9 hero has reached all five.
+                hero.actProperty[GameProperty.lv] = 9;
+                Game.Press(Home_HeroInfrom.Instance.resetButton);
+                Assert.Equal(5, hero.saver.skillPoint);
+                Assert.Empty(hero.passiveSkills);
+                hero.actProperty[GameProperty.lv] = 1;
+                Game.Press(Home_HeroInfrom.Instance.resetButton);
+                Assert.Equal(1, hero.saver.skillPoint);
+            });
         }
 
         [Fact]
@@ -120,13 +128,17 @@ namespace DungeonChess.Tests
             Game.Home();
             var hero = Paladin;
             hero.actProperty[GameProperty.lv] = 2;
-            HomeManager.Instance.ShowHeroInform(hero);
-            Engine.Frames(3);
             DataWare.Money = 1000;
             int money = DataWare.Money;
-            Home_HeroInfrom.Instance.OnClickRebuilt();
-            MsgBox.Instance.Ok();
-            Engine.Frames(3);
+            // the rebuild opens at star level active_rebuilt (3)
+            Game.AtStarLevel(3, () =>
+            {
+                HomeManager.Instance.ShowHeroInform(hero);
+                Engine.Frames(3);
+                Game.Press(Home_HeroInfrom.Instance.rebuiltButton);
+                Game.Press(MsgBox.Instance, "contaniner/ok");
+                Engine.Frames(3);
+            });
             Assert.Equal(money - ParameterConfig.Data.rebuilt_cost[2], DataWare.Money);
             Assert.Equal(1, hero.actProperty[GameProperty.lv]);
         }
@@ -140,15 +152,26 @@ namespace DungeonChess.Tests
             HomeManager.Instance.ShowHeroInform(hero);
             Engine.Frames(3);
             float hp = hero.actProperty[GameProperty.hp];
-            Home_HeroInfrom.Instance.stones[0].OnClick();
-            Home_ItemSelect.Instance.itemPos.GetComponentsInChildren<ItemGoWithInfrom>().Last().OnClick();
+            Game.Press(Home_HeroInfrom.Instance.stones[0]);
+            Game.Press(Home_ItemSelect.Instance.itemPos.GetComponentsInChildren<ItemGoWithInfrom>().Last());
             Engine.Frames(2);
             Assert.Same(stone, hero.stones[0]);
             Assert.DoesNotContain(stone, DataWare.items);
             Assert.True(hero.actProperty[GameProperty.hp] > hp);
 
+            // upgrading needs every stone slot filled and a level below the star level
             float lv = hero.actProperty[GameProperty.lv];
-            Home_HeroInfrom.Instance.HeroUpdateClick();
+            Game.AtStarLevel(2, () =>
+            {
+                Game.Press(Home_HeroInfrom.Instance.upgradeButton);
+                Assert.Equal(lv, hero.actProperty[GameProperty.lv]);
+                foreach (var slot in Home_HeroInfrom.Instance.stones.Skip(1))
+                {
+                    slot.SetItem(Item.Creat(ConfigDataBase.GetData<ItemConfig>("维生素A1")));
+                }
+                Engine.Frame();
+                Game.Press(Home_HeroInfrom.Instance.upgradeButton);
+            });
             Assert.Equal(lv + 1, hero.actProperty[GameProperty.lv]);
             Assert.All(hero.stones, s => Assert.Null(s));
         }
@@ -164,13 +187,13 @@ namespace DungeonChess.Tests
             Engine.Frames(3);
             var slot = Home_HeroInfrom.Instance.stones[2];
             slot.SetItem(first);
-            slot.OnClick();
+            Game.Press(slot);
             Engine.Frame();
             var offered = Home_ItemSelect.Instance.itemPos.GetComponentsInChildren<ItemGoWithInfrom>();
             // the stone in the slot is listed first, then the warehouse's
-            offered.Last().OnClick();
+            Game.Press(offered.Last());
             Assert.True(MsgBox.Instance.Show);
-            MsgBox.Instance.Ok();
+            Game.Press(MsgBox.Instance, "contaniner/ok");
             Engine.Frames(3);
             Assert.Equal(second.config, hero.stones[2].config);
             Assert.NotSame(first, slot.item);

@@ -69,9 +69,10 @@ namespace DungeonChess.Tests
         public void HelpTipsAndTheMessageBoxShowTheirText()
         {
             Game.Battle("圣骑士");
+            Game.HeroTurn();
             GuideInBattlefield.Instance.AddButton("tip_cannot_get_date");
             var help = GuideInBattlefield.Instance.GetComponentInChildren<HelpButton>();
-            help.OnClick();
+            Game.Press(help);
             Engine.Frames(2);
             var frame = UnityEngine.Object.FindObjectOfType<HelpFrame>();
             Assert.Equal("无法获取数据，请检查网络", frame.content.text);
@@ -82,7 +83,7 @@ namespace DungeonChess.Tests
             bool ok = false, cancel = false;
             MsgBox.Instance.SetContent("确定?", () => ok = true, () => cancel = true);
             Assert.True(MsgBox.Instance.Show);
-            MsgBox.Instance.Cancel();
+            Game.Press(MsgBox.Instance, "contaniner/cancel");
             Engine.Frames(3);
             Assert.True(cancel);
             Assert.False(ok);

@@ -89,10 +89,10 @@ namespace DungeonChess.Tests
             Game.Home();
             int changes = 0;
             Warehouse.Instance.group.onChange.AddListener(i => changes++);
-            HomeManager.Instance.Switch(5);
-            Warehouse.Instance.Switch(1);
-            Warehouse.Instance.Switch(1);
-            Warehouse.Instance.Switch(0);
+            Game.Press(Home_Main.Instance, "warehouse");
+            Game.Press(Warehouse.Instance, "eqpTab");
+            Game.Press(Warehouse.Instance, "eqpTab");
+            Game.Press(Warehouse.Instance, "itemTab");
             Assert.Equal(2, changes);
         }
     }

@@ -23,15 +23,15 @@ namespace DungeonChess.Tests
             Engine.Frames(3);
             float physical = hero.eqpProperty[GameProperty.physical];
             var slot = Home_HeroInfrom.Instance.eqpsGrid[(int)EqpType.Weapon];
-            slot.OnClick();
-            Home_EqpSelect.Instance.addPos.GetComponentsInChildren<EqpInWare>().Single(e => e.equip == sword).OnClick();
+            Game.Press(slot);
+            Game.Press(Home_EqpSelect.Instance.addPos.GetComponentsInChildren<EqpInWare>().Single(e => e.equip == sword));
             Engine.Frame();
             Assert.Same(sword, hero.equips[0]);
             Assert.DoesNotContain(sword, DataWare.eqps);
             Assert.True(hero.eqpProperty[GameProperty.physical] > physical);
 
-            slot.OnClick();
-            Home_EqpSelect.Instance.addPos.GetComponentsInChildren<EqpInWare>().First().OnClick();
+            Game.Press(slot);
+            Game.Press(Home_EqpSelect.Instance.addPos.GetComponentsInChildren<EqpInWare>().First());
             Engine.Frame();
             Assert.Null(hero.equips[0]);
             Assert.Contains(sword, DataWare.eqps);
@@ -73,8 +73,8 @@ namespace DungeonChess.Tests
         {
             Game.Home();
             var helmet = Equip.Creat(ConfigDataBase.GetData<EquipConfig>("头盔"), 1, 0);
-            HomeManager.Instance.Switch(5);
-            Warehouse.Instance.Switch(1);
+            Game.Press(Home_Main.Instance, "warehouse");
+            Game.Press(Warehouse.Instance, "eqpTab");
             Engine.Frame();
             var cell = Warehouse.Instance.GetComponentsInChildren<EqpInWare>().Single(e => e.equip == helmet);
             var slots = Warehouse.Instance.eqpGridPos.GetComponentsInChildren<SuperDragReceiver>();
@@ -128,8 +128,8 @@ namespace DungeonChess.Tests
             var low = Item.Creat(ConfigDataBase.GetData<ItemConfig>("维生素A1"));
             var best = Item.Creat(ConfigDataBase.GetData<ItemConfig>("维生素A1"), true);
             int money = DataWare.Money;
-            Object.FindObjectOfType<Seller>().OnClickSell();
-            MsgBox.Instance.Ok();
+            Game.Press(Object.FindObjectOfType<Seller>());
+            Game.Press(MsgBox.Instance, "contaniner/ok");
             Engine.Frames(3);
             Assert.Equal(low.Rank <= 0.65f, !DataWare.items.Contains(low));
             Assert.Contains(best, DataWare.items);

@@ -45,11 +45,22 @@ public class SuperToggleGroup : SuperUIBase
 namespace Assets.Scripts.SuperUI
 {
     /// <summary>
-    /// An on/off switch.
+    /// An on/off switch. A tap, when AlowFun allows, flips IsOn and raises onClick with the new value.
     /// </summary>
-    public class SuperTrigger : SuperUIBase
+    public class SuperTrigger : SuperUIBase, IPointerClickHandler
     {
         public bool IsOn;
+        public TriggerClickEvent onClick;
+
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            if (AlowFun != null && !AlowFun())
+            {
+                return;
+            }
+            IsOn = !IsOn;
+            onClick.Invoke(IsOn);
+        }
     }
 
     [Serializable]
