@@ -89,15 +89,19 @@ namespace DungeonChess.Tests
         }
 
         [Fact]
-        public void AHealRestoresAnAllysHealth()
+        public void AHealChosenFromTheSkillBarRestoresTheTappedAllysHealth()
         {
             Game.Battle("圣骑士");
             var hero = Game.HeroTurn();
             hero.SetProperty(GameProperty.nhp, -100);
             float hp = hero.GetProperty(GameProperty.nhp);
             hero.SetProperty(GameProperty.nap, 200);
-            hero.ActiveSkills.First(s => s.SkillName == "圣光").Use(hero);
+            Game.Press(SkillBar.Instance.pos.GetComponentsInChildren<SkillFrame>().Single(f => f.skillName.text == "圣光"));
+            Engine.Frame();
+            Assert.True(TargetSelectMask.Instance.Open);
+            Game.Tap(TargetSelectMask.Instance.hollowPos.GetChild(0).position);
             Engine.Frames(60);
+            Assert.False(TargetSelectMask.Instance.Open);
             Assert.True(hero.GetProperty(GameProperty.nhp) > hp);
             Assert.Equal(2, hero.ActiveSkills.First(s => s.SkillName == "圣光").ResidualCd);
         }
@@ -151,6 +155,8 @@ namespace DungeonChess.Tests
             Engine.Frame();
             Assert.True(CharacterInform.Instance.Open);
             Assert.Single(CharacterInform.Instance.stateFramePos.GetComponentsInChildren<StateInform>());
+            var health = CharacterInform.Instance.propertyFrame.proPos.GetComponentsInChildren<PropertyPair>().First();
+            Assert.Equal((int)hero.GetProperty(GameProperty.nhp) + "/" + (int)hero.GetProperty(GameProperty.hp), health.p_value.text);
             Assert.Equal(hero.ActiveSkills.Count + hero.PassiveSkills.Count, CharacterInform.Instance.skillFramePos.GetComponentsInChildren<SkillInform>().Length);
         }
 
@@ -243,14 +249,15 @@ namespace DungeonChess.Tests
         }
 
         [Fact]
-        public void ADialogShowsOverItsSpeaker()
+        public void ADialogShowsOverItsSpeakerWithItsFace()
         {
             Game.Battle("圣骑士");
             var hero = Game.HeroTurn();
-            ChaDialog.SetDialog(hero, "前进！");
+            ChaDialog.SetDialog(hero, "前进！", "汗");
             Engine.Frames(5);
             var dialog = Object.FindObjectOfType<ChaDialog>();
             Assert.Equal("前进！", dialog.text.text);
+            Assert.Equal("汗(Clone)", dialog.face.GetChild(0).name);
         }
 
         [Fact]

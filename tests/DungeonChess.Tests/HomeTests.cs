@@ -49,6 +49,8 @@ namespace DungeonChess.Tests
             // 斩击 and 圣光 (active) and 坚韧 (passive)
             Assert.Equal(3, informs.Length);
             Assert.StartsWith("text_skillPoint: ", Home_HeroInfrom.Instance.skillPoint.text);
+            var health = Home_HeroInfrom.Instance.propertyFrame.proPos.GetComponentsInChildren<PropertyPair>().First();
+            Assert.Equal(Paladin.actProperty[GameProperty.hp].ToString(), health.p_value.text);
         }
 
         [Fact]

@@ -26,6 +26,7 @@ namespace DungeonChess.Tests
                 new[] { "Per_Task", "Home_PerTask" }, new[] { "star", "Image" }, new[] { "MonsterDeath", "DeathEffect" },
                 new[] { "黄色法阵", "SpriteRenderer" }, new[] { "位置标记", "SpriteRenderer" }, new[] { "边框特效", "SpriteRenderer" },
                 new[] { "装备边框特效", "SpriteRenderer" }, new[] { "装备边框特效2", "SpriteRenderer" }, new[] { "刀光1", "SpriteRenderer" },
+                new[] { "哭", "SpriteRenderer" }, new[] { "汗", "SpriteRenderer" },
             };
             foreach (var row in rows)
             {

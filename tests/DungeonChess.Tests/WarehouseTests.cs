@@ -102,10 +102,12 @@ namespace DungeonChess.Tests
             var stone = Item.Creat(ConfigDataBase.GetData<ItemConfig>("维生素A1"));
             for (int i = 0; i < 3; i++)
             {
-                HomeManager.Instance.Switch(0);
-                HomeManager.Instance.Switch(5);
+                Game.Press(Home_Main.Instance, "warehouse");
                 Engine.Frame();
+                Game.Press(Warehouse.Instance, "back");
             }
+            Game.Press(Home_Main.Instance, "warehouse");
+            Engine.Frame();
             var receivers = SuperDragReceiver.allReceivers;
             Assert.Equal(receivers.Count, receivers.Distinct().Count());
             Assert.DoesNotContain(receivers, r => r == null);
@@ -115,6 +117,12 @@ namespace DungeonChess.Tests
             target.transform.position = new Vector3(500, 500, 0);
             Drag(cell.GetComponent<SuperDrag>(), new Vector2(500, 500));
             Assert.Same(target.transform, cell.transform.parent);
+
+            // leaving keeps the new order: the stone is held last
+            int count = DataWare.items.Count;
+            Game.Press(Warehouse.Instance, "back");
+            Assert.Equal(count, DataWare.items.Count);
+            Assert.Same(stone, DataWare.items.Last());
         }
 
         [Fact]
@@ -128,6 +136,7 @@ namespace DungeonChess.Tests
             var low = Item.Creat(ConfigDataBase.GetData<ItemConfig>("维生素A1"));
             var best = Item.Creat(ConfigDataBase.GetData<ItemConfig>("维生素A1"), true);
             int money = DataWare.Money;
+            Game.Press(Home_Main.Instance, "warehouse");
             Game.Press(Object.FindObjectOfType<Seller>());
             Game.Press(MsgBox.Instance, "contaniner/ok");
             Engine.Frames(3);
