@@ -102,7 +102,8 @@ public static class SuperConfig
             {
                 joins.Add(() => p.SetValue(data, value == null ? null : FindRef(ft, value, true)));
             }
-            else if (typeof(SuperArray).IsAssignableFrom(ft))
+            // A null array in the data stays null (below), which readers take as "none" or "no limit".
+            else if (typeof(SuperArray).IsAssignableFrom(ft) && value != null)
             {
                 var array = (SuperArray)Activator.CreateInstance(ft);
                 Type element = ft.GetGenericArguments()[0];
@@ -126,10 +127,6 @@ public static class SuperConfig
 
     private static void Fill(List<object> items, JsonData value, Func<JsonData, object> read)
     {
-        if (value == null)
-        {
-            return;
-        }
         for (int i = 0; i < value.Count; i++)
         {
             if (value[i] != null && value[i].IsArray)

@@ -48,6 +48,73 @@ namespace DungeonChess.Tests
         }
 
         [Fact]
+        public void WinningTheEmergencyTaskRaisesTheStarLevel()
+        {
+            Game.Home();
+            var board = DataWare.broads[0];
+            try
+            {
+                // a won task of the board puts up its emergency task
+                board.saver.tasks.Clear();
+                board.saver.emerged = false;
+                Game.Battle("圣骑士");
+                Game.HeroTurn();
+                SingleObject<RoundCounter>.Instance.counter = Stage.roomContainer.config.round_rein.ToArray().Last();
+                KillAllMonsters();
+                var emergency = board.saver.tasks.Single(t => t.emerg);
+                Assert.Equal(1, DataWare.StarLevel);
+
+                Game.Battle(emergency, "圣骑士");
+                Game.HeroTurn();
+                SingleObject<RoundCounter>.Instance.counter = Stage.roomContainer.config.round_rein.ToArray().Last();
+                KillAllMonsters();
+                Assert.True(Settlement.Instance.titleWin.activeSelf);
+                Assert.Equal(2, DataWare.StarLevel);
+                Assert.DoesNotContain(emergency, board.saver.tasks);
+            }
+            finally
+            {
+                Game.FirstBoardOnly();
+            }
+        }
+
+        [Fact]
+        public void TheTutorialTaskTalksWhenThePriestIsHurtAndShowsItsGuideOnRoundOne()
+        {
+            var heros = Game.Battle(new Task_Saver { taskId = 101 }, "圣骑士", "神官");
+            // a skeleton's blow that lands
+            var priest = heros[1];
+            priest.SetProperty(GameProperty.dodge, 0, false);
+            var skeleton = Monster.AllMonster.First();
+            skeleton.BlowGrid = priest.BlowGrid.GetDistance(1, 1).First(g => g.IsEmpty && g.onto == null);
+            skeleton.RecoveryPostion();
+            skeleton.SetProperty(GameProperty.nap, 200);
+            new ActiveSkill(ConfigDataBase.GetData<ActiveSkillConfig>("斩击"), skeleton).Use(priest);
+            Engine.Frames(60);
+            var dialog = Object.FindObjectOfType<ChaDialog>();
+            Assert.Equal(LanguageConfig.GetContent("dia_d1"), dialog.text.text);
+            Assert.Equal("哭(Clone)", dialog.face.GetChild(0).name);
+
+            for (int i = 0; i < 3000 && SingleObject<RoundCounter>.Instance.counter < 1; i++)
+            {
+                var hero = Hero.AllHeros.FirstOrDefault(h => h.Recorder.Active);
+                if (hero != null && !RoundManager.MonsterTrun && !Hero.Moving && ClickLimit.AlowClick && !MsgBox.Instance.Show)
+                {
+                    hero.Acted = true;
+                    Game.Press(OnScene.Instance, "endTurn");
+                }
+                Engine.Frame();
+            }
+            Assert.NotNull(GuideInBattlefield.Instance.GetComponentInChildren<HelpButton>());
+            // the player reads the dialogs to their end
+            for (int i = 0, idle = 0; i < 3000 && idle < 5; i++)
+            {
+                Engine.Frame();
+                idle = Object.FindObjectOfType<ChaDialog>() == null ? idle + 1 : 0;
+            }
+        }
+
+        [Fact]
         public void AnAwakeMonsterWalksUpAndStrikesOnItsTurn()
         {
             Game.Battle("圣骑士");
@@ -73,6 +140,8 @@ namespace DungeonChess.Tests
             heros[0].SetProperty(GameProperty.def, 1000, false);
             int round = Stage.roomContainer.config.round_rein[0];
             int before = Monster.AllMonster.Count;
+            Engine.Frame();
+            Assert.Equal(round + "回合后增援到达", ReinforceNotice.Instance.text.text);
             for (int i = 0; i < 5000 && SingleObject<RoundCounter>.Instance.counter < round; i++)
             {
                 var hero = Hero.AllHeros.FirstOrDefault(h => h.Recorder.Active);

@@ -38,7 +38,7 @@ namespace DungeonChess.Tests
             board.broad.MaxTaskTime();
             Engine.Frames(4);
             Assert.Equal(board.broad.config.max_task_count, board.broad.saver.tasks.Count);
-            Assert.Equal("text_task_count_down --", board.countDown.text);
+            Assert.Equal("下个任务 --", board.countDown.text);
 
             // An hour later every task is past its 60 minute timeout.
             var first = board.broad.saver.tasks[0];
@@ -101,7 +101,7 @@ namespace DungeonChess.Tests
             Engine.Frame();
             Assert.Equal(1, DataWare.PharmacyDic.Values.Sum());
             Assert.Equal(1000 - 20, HomeManager.Instance.Money);
-            Assert.NotEqual("text_success 0%", exp.successRate.text);
+            Assert.NotEqual("成功率 0%", exp.successRate.text);
         }
 
         [Fact]
@@ -143,7 +143,7 @@ namespace DungeonChess.Tests
                 Game.Press(exp.appointedButton);
                 ChooseHero();
                 Engine.Frame();
-                Assert.Equal("text_success 15%", exp.successRate.text);
+                Assert.Equal("成功率 15%", exp.successRate.text);
                 Game.Press(exp.appointedButton);
                 Assert.False(Settlement.Instance.Show);
                 Assert.Contains(saver, DataWare.broads[0].saver.tasks);
@@ -154,7 +154,7 @@ namespace DungeonChess.Tests
                 ranger.actProperty[GameProperty.lv] = 3;
                 Game.Press(exp.allHeroFramePos.GetComponentsInChildren<Home_PerHero>().Single(h => h.heroData == ranger));
                 Engine.Frame();
-                Assert.Equal("text_success 55%", exp.successRate.text);
+                Assert.Equal("成功率 55%", exp.successRate.text);
                 UnityEngine.Random.InitState(7);
                 float draw = UnityEngine.Random.Range(0f, 1f);
                 UnityEngine.Random.InitState(7);

@@ -95,7 +95,6 @@ namespace DungeonChess.Tests
         /// </summary>
         public static void AtStarLevel(int level, Action body)
         {
-            var first = DataWare.broads[0];
             while (DataWare.StarLevel < level)
             {
                 DataWare.StarLevelUp(DataWare.broads.Last().config);
@@ -106,9 +105,18 @@ namespace DungeonChess.Tests
             }
             finally
             {
-                DataWare.broads.Clear();
-                DataWare.AddBroad(first);
+                FirstBoardOnly();
             }
+        }
+
+        /// <summary>
+        /// Keeps the first board alone, at star level 1, as a new game has it.
+        /// </summary>
+        public static void FirstBoardOnly()
+        {
+            var first = DataWare.broads[0];
+            DataWare.broads.Clear();
+            DataWare.AddBroad(first);
         }
 
         /// <summary>
@@ -158,9 +166,17 @@ namespace DungeonChess.Tests
         }
 
         /// <summary>
-        /// The battlefield as Home_Expedition.GameInit opens it: the heroes of the data and the task's room.
+        /// The battlefield as Home_Expedition.GameInit opens it: the heroes of the data and the room of task 1.
         /// </summary>
         public static List<Hero> Battle(params string[] heroKeys)
+        {
+            return Battle(new Task_Saver { taskId = 1 }, heroKeys);
+        }
+
+        /// <summary>
+        /// The battlefield of a task taken from the first board.
+        /// </summary>
+        public static List<Hero> Battle(Task_Saver task, params string[] heroKeys)
         {
             // The same room and the same dice every time.
             UnityEngine.Random.InitState(1);
@@ -179,7 +195,7 @@ namespace DungeonChess.Tests
                 }
                 // the task was taken from the first board's list
                 Home_Task_Manager.useBroad = DataWare.broads[0];
-                Stage.Instance.CreatRoom(new Task_Saver { taskId = 1 }, heros);
+                Stage.Instance.CreatRoom(task, heros);
             });
             return heros;
         }

@@ -35,7 +35,7 @@ namespace DungeonChess.Tests
             var entries = Home_AllHero.Instance.GetComponentsInChildren<Home_PerHero>();
             Assert.Equal(ConfigDataBase.GetDataList<HeroConfig>().Count, entries.Length);
             Assert.Contains(entries, e => e.lv.text == "lv" + Paladin.actProperty[GameProperty.lv]);
-            Assert.Contains(entries, e => e.lv.text == "text_heroLock");
+            Assert.Contains(entries, e => e.lv.text == "未解锁");
         }
 
         [Fact]
@@ -48,7 +48,7 @@ namespace DungeonChess.Tests
             var informs = Home_HeroInfrom.Instance.skillInformPos.GetComponentsInChildren<SkillInform>();
             // 斩击 and 圣光 (active) and 坚韧 (passive)
             Assert.Equal(3, informs.Length);
-            Assert.StartsWith("text_skillPoint: ", Home_HeroInfrom.Instance.skillPoint.text);
+            Assert.StartsWith("技能点: ", Home_HeroInfrom.Instance.skillPoint.text);
             var health = Home_HeroInfrom.Instance.propertyFrame.proPos.GetComponentsInChildren<PropertyPair>().First();
             Assert.Equal(Paladin.actProperty[GameProperty.hp].ToString(), health.p_value.text);
         }
@@ -67,6 +67,7 @@ namespace DungeonChess.Tests
             int price = ParameterConfig.Data.hero_active_cost[DataWare.heroDatas.Count];
             HomeManager.Instance.ShowHeroInform(ranger);
             Engine.Frames(2);
+            Assert.Equal("解锁需要" + price + "金币", Home_HeroInfrom.Instance.costText.text);
             Game.Press(Home_HeroInfrom.Instance.activeButton);
             Assert.Equal(money - price, DataWare.Money);
             var owned = DataWare.heroDatas.Single(h => h.config == ranger);
@@ -138,6 +139,7 @@ namespace DungeonChess.Tests
                 HomeManager.Instance.ShowHeroInform(hero);
                 Engine.Frames(3);
                 Game.Press(Home_HeroInfrom.Instance.rebuiltButton);
+                Assert.Equal("花费300金币让英雄重回1级？", MsgBox.Instance.text.text);
                 Game.Press(MsgBox.Instance, "contaniner/ok");
                 Engine.Frames(3);
             });

@@ -27,7 +27,7 @@ namespace DungeonChess.Tests
             stone.property[GameProperty.def] = -3;
             var view = SuperResource.GetInstance("ItemGoWithInfrom").GetComponent<ItemGoWithInfrom>();
             view.Init(stone, false);
-            Assert.Contains("def-3", view.desTxt.text);
+            Assert.Contains("护甲-3", view.desTxt.text);
             Assert.DoesNotContain("--", view.desTxt.text);
         }
 

@@ -63,6 +63,13 @@ namespace DungeonChess.Tests
             hero.RemoveStone(1);
             hero.actProperty[GameProperty.lv] = 1;
             hero.Save();
+
+            // a hero whose normal skill is among its own comes back with every skill
+            var ranger = HeroData.Creat(ConfigDataBase.GetData<HeroConfig>("游侠"));
+            ranger.Save();
+            var back = HeroData.Load(ranger.saver.SaveKey);
+            Assert.Equal(ranger.activeSkills, back.activeSkills);
+            Assert.Equal(ranger.summonSkills, back.summonSkills);
         }
 
         [Fact]

@@ -38,6 +38,25 @@ namespace DungeonChess.Tests
         }
 
         [Fact]
+        public void AHelmetWithNoHeroLimitIsOfferedToEveryHero()
+        {
+            Game.Home();
+            var helmet = Equip.Creat(ConfigDataBase.GetData<EquipConfig>("头盔"), 1, 0);
+            Assert.Null(helmet.config.hero_limit);
+            foreach (var hero in new[] { Paladin, HeroData.Creat(ConfigDataBase.GetData<HeroConfig>("神官")) })
+            {
+                hero.actProperty[GameProperty.lv] = 1;
+                HomeManager.Instance.ShowHeroInform(hero);
+                Engine.Frames(3);
+                Game.Press(Home_HeroInfrom.Instance.eqpsGrid[(int)EqpType.Helmet]);
+                Assert.Contains(Home_EqpSelect.Instance.addPos.GetComponentsInChildren<EqpInWare>(), e => e.equip == helmet);
+                Game.Press(Home_EqpSelect.Instance, "content/close");
+                Engine.Frame();
+            }
+            DataWare.RemoveEqp(helmet);
+        }
+
+        [Fact]
         public void TheTooltipShowsTheSuitWithItsWornAndMissingPieces()
         {
             Game.Home();
