@@ -164,7 +164,7 @@ public class RoomContainer
         {
             for (int j = 0; j < grids.GetLength(1); j++)
             {
-                if (grids[i, j].IsEmpty)
+                if (!grids[i, j].IsEmpty)
                 {
                     continue;
                 }

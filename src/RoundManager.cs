@@ -28,9 +28,13 @@ public class RoundManager : SingleObject<RoundManager> {
     }
 
     public void AddRounder(IRounder rounder) {
-        // The first unit added also registers the round counter and resets its count to 0.
+        // The first unit added also registers the round counter and resets its count and its
+        // action value to 0, so each battle's rounds start from nothing.
         if (!runders.Contains(SingleObject<RoundCounter>.Instance)) {
             SingleObject<RoundCounter>.Instance.counter = 0;
+            RoundRecorder counterRecorder = SingleObject<RoundCounter>.Instance.Recorder;
+            counterRecorder.Add_Act_Value(-counterRecorder.Recd_value);
+            counterRecorder.Act_value = 0;
             runders.Add(SingleObject<RoundCounter>.Instance);
         }
         if(runders.Contains(rounder))

@@ -21,6 +21,26 @@ namespace DungeonChess.Tests
             Engine.Frame();
         }
 
+        // The heroes end their turns as the player taps, until the round has come.
+        private static void PlayUntilRound(int round)
+        {
+            PlayUntil(() => SingleObject<RoundCounter>.Instance.counter >= round);
+        }
+
+        private static void PlayUntil(System.Func<bool> done)
+        {
+            for (int i = 0; i < 5000 && !done(); i++)
+            {
+                var hero = Hero.AllHeros.FirstOrDefault(h => h.Recorder.Active);
+                if (hero != null && !RoundManager.MonsterTrun && !Hero.Moving && ClickLimit.AlowClick && !MsgBox.Instance.Show)
+                {
+                    hero.Acted = true;
+                    Game.Press(OnScene.Instance, "endTurn");
+                }
+                Engine.Frame();
+            }
+        }
+
         [Fact]
         public void ClearingTheRoomWinsOnceTheLastReinforcementRoundHasComeAndTheResultLeadsOn()
         {
@@ -95,16 +115,7 @@ namespace DungeonChess.Tests
             Assert.Equal(LanguageConfig.GetContent("dia_d1"), dialog.text.text);
             Assert.Equal("哭(Clone)", dialog.face.GetChild(0).name);
 
-            for (int i = 0; i < 3000 && SingleObject<RoundCounter>.Instance.counter < 1; i++)
-            {
-                var hero = Hero.AllHeros.FirstOrDefault(h => h.Recorder.Active);
-                if (hero != null && !RoundManager.MonsterTrun && !Hero.Moving && ClickLimit.AlowClick && !MsgBox.Instance.Show)
-                {
-                    hero.Acted = true;
-                    Game.Press(OnScene.Instance, "endTurn");
-                }
-                Engine.Frame();
-            }
+            PlayUntilRound(1);
             Assert.NotNull(GuideInBattlefield.Instance.GetComponentInChildren<HelpButton>());
             // the player reads the dialogs to their end
             for (int i = 0, idle = 0; i < 3000 && idle < 5; i++)
@@ -133,27 +144,34 @@ namespace DungeonChess.Tests
         }
 
         [Fact]
-        public void ReinforcementsArriveOnTheirRound()
+        public void ReinforcementsArriveOnTheirRoundOnOpenFloor()
         {
             var heros = Game.Battle("圣骑士");
             // the hero outlasts the rounds: blows do it no harm
             heros[0].SetProperty(GameProperty.def, 1000, false);
+            // a room of open floor only: spawn tiles are open floor
+            foreach (var grid in Stage.roomContainer.grids)
+            {
+                grid.IsEmpty = true;
+            }
             int round = Stage.roomContainer.config.round_rein[0];
             int before = Monster.AllMonster.Count;
             Engine.Frame();
             Assert.Equal(round + "回合后增援到达", ReinforceNotice.Instance.text.text);
-            for (int i = 0; i < 5000 && SingleObject<RoundCounter>.Instance.counter < round; i++)
-            {
-                var hero = Hero.AllHeros.FirstOrDefault(h => h.Recorder.Active);
-                if (hero != null && !RoundManager.MonsterTrun && !Hero.Moving && ClickLimit.AlowClick && !MsgBox.Instance.Show)
-                {
-                    hero.Acted = true;
-                    Game.Press(OnScene.Instance, "endTurn");
-                }
-                Engine.Frame();
-            }
+            PlayUntilRound(round);
             Assert.Equal(round, SingleObject<RoundCounter>.Instance.counter);
             Assert.Equal(before + 2, Monster.AllMonster.Count(m => !m.Dead));
+        }
+
+        [Fact]
+        public void ASecondBattleStartsItsRoundsFromNothing()
+        {
+            // the first battle ends with the counter's turn near
+            Game.Battle("圣骑士");
+            PlayUntil(() => SingleObject<RoundCounter>.Instance.Recorder.Act_value >= 80);
+            Game.Battle("圣骑士");
+            Game.HeroTurn();
+            Assert.Equal(0, SingleObject<RoundCounter>.Instance.counter);
         }
 
     }
