@@ -45,7 +45,8 @@ public class SuperToggleGroup : SuperUIBase
 namespace Assets.Scripts.SuperUI
 {
     /// <summary>
-    /// An on/off switch. A tap, when AlowFun allows, flips IsOn and raises onClick with the new value.
+    /// An on/off switch. A tap, when AlowFun allows, flips IsOn and raises onClick with the new
+    /// value.
     /// </summary>
     public class SuperTrigger : SuperUIBase, IPointerClickHandler
     {
