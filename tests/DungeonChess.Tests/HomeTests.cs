@@ -75,18 +75,25 @@ namespace DungeonChess.Tests
             Assert.Equal(1, owned.saver.skillPoint);
         }
 
-        [Fact]
-        public void UpgradingASkillLearnsItsNextTierForOnePoint()
+        // The paladin's page with one skill point: a skill of its tree tapped and the learning
+        // confirmed.
+        private static HeroData LearnFromTheTree(System.Func<SkillInform[], SkillInform> pick)
         {
             Game.Home();
             var hero = Paladin;
             hero.saver.skillPoint = 1;
             HomeManager.Instance.ShowHeroInform(hero);
             Engine.Frames(3);
-            var slash = Home_HeroInfrom.Instance.skillInformPos.GetComponentsInChildren<SkillInform>().First();
-            Game.Press(slash);
+            Game.Press(pick(Home_HeroInfrom.Instance.skillInformPos.GetComponentsInChildren<SkillInform>()));
             Game.Press(MsgBox.Instance, "contaniner/ok");
             Engine.Frames(3);
+            return hero;
+        }
+
+        [Fact]
+        public void UpgradingASkillLearnsItsNextTierForOnePoint()
+        {
+            var hero = LearnFromTheTree(tree => tree.First());
             Assert.Contains(ConfigDataBase.GetData<ActiveSkillConfig>("斩击2"), hero.activeSkills);
             Assert.DoesNotContain(ConfigDataBase.GetData<ActiveSkillConfig>("斩击"), hero.activeSkills);
             Assert.Equal(0, hero.saver.skillPoint);
@@ -95,15 +102,7 @@ namespace DungeonChess.Tests
         [Fact]
         public void LearningASkillSpendsAPointAndAResetGivesOnePointPerReachedLevel()
         {
-            Game.Home();
-            var hero = Paladin;
-            hero.saver.skillPoint = 1;
-            HomeManager.Instance.ShowHeroInform(hero);
-            Engine.Frames(3);
-            var toughness = Home_HeroInfrom.Instance.skillInformPos.GetComponentsInChildren<SkillInform>().Last();
-            Game.Press(toughness);
-            Game.Press(MsgBox.Instance, "contaniner/ok");
-            Engine.Frames(3);
+            var hero = LearnFromTheTree(tree => tree.Last());
             Assert.Contains(ConfigDataBase.GetData<PassiveSkillConfig>("坚韧"), hero.passiveSkills);
             Assert.Equal(0, hero.saver.skillPoint);
 
