@@ -36,6 +36,30 @@ namespace DungeonChess.Tests
             Assert.Equal(ConfigDataBase.GetDataList<HeroConfig>().Count, entries.Length);
             Assert.Contains(entries, e => e.lv.text == "lv" + Paladin.actProperty[GameProperty.lv]);
             Assert.Contains(entries, e => e.lv.text == "未解锁");
+            Game.Press(HomeManager.Instance.uiPart[1], "back");
+            Assert.Equal(0, HomeManager.Instance.page);
+        }
+
+        [Fact]
+        public void TheTestEnergyButtonRefillsTheShownHero()
+        {
+            Game.Ready();
+            // The button shows only in a build made for testing.
+            GameManager.Instance.testControl = true;
+            try
+            {
+                Game.Home();
+                var hero = Paladin;
+                hero.actProperty[GameProperty.nenergy] = 0;
+                HomeManager.Instance.ShowHeroInform(hero);
+                Engine.Frames(3);
+                Game.Press(Home_HeroInfrom.Instance, "energyAdd");
+                Assert.Equal(hero.actProperty[GameProperty.energy], hero.actProperty[GameProperty.nenergy]);
+            }
+            finally
+            {
+                GameManager.Instance.testControl = false;
+            }
         }
 
         [Fact]
@@ -161,6 +185,11 @@ namespace DungeonChess.Tests
             Assert.Same(stone, hero.stones[0]);
             Assert.DoesNotContain(stone, DataWare.items);
             Assert.True(hero.actProperty[GameProperty.hp] > hp);
+            // the socket's frame effect plays once
+            var effect = Home_HeroInfrom.Instance.stones[0].transform.Find("边框特效(Clone)");
+            Assert.NotNull(effect);
+            Engine.Frames(60);
+            Assert.True(effect == null);
 
             // upgrading needs every stone slot filled and a level below the star level
             float lv = hero.actProperty[GameProperty.lv];

@@ -13,6 +13,10 @@ namespace DungeonChess.Tests
             {
                 StartSceneHost.Build();
             }
+            else if (s.name == "load")
+            {
+                Object.Instantiate(Prefab.FromFile(System.IO.Path.Combine(System.AppContext.BaseDirectory, "Scenes", "load.scene")));
+            }
         };
 
         [Fact]
@@ -25,12 +29,17 @@ namespace DungeonChess.Tests
             Assert.Equal("1.0@1", StartSceneHost.VersionText());
 
             Object.FindObjectOfType<StartScene>().OnClick();
+            string loadTip = null;
             for (int i = 0; i < 600 && StartSceneHost.TipText() == null; i++)
             {
+                var tip = Object.FindObjectOfType<RandomTip>();
+                loadTip = tip != null ? tip.content.text : loadTip;
                 Engine.Frame();
             }
             SceneManager.sceneLoaded -= build;
 
+            // The load scene showed a random tip while the switch ran.
+            Assert.Equal("多带药水", loadTip);
             // Config, resources and the local-clock fallback ran; login and activation were refused.
             Assert.True(SuperConfig.IsDone);
             Assert.True(SuperResource.IsDone);

@@ -83,6 +83,17 @@ namespace DungeonChess.Tests
             Engine.Frames(2);
             var frame = UnityEngine.Object.FindObjectOfType<HelpFrame>();
             Assert.Equal("无法获取数据，请检查网络", frame.content.text);
+            // the popup closes on a tap, each time it opens
+            for (int opening = 0; opening < 2; opening++)
+            {
+                Engine.Frames(6);
+                Assert.True(InformData.Instance.Show);
+                Game.Press(InformData.Instance, "content");
+                Engine.Frames(3);
+                Assert.False(InformData.Instance.Show);
+                Assert.Null(UnityEngine.Object.FindObjectOfType<HelpFrame>());
+                Game.Press(help);
+            }
 
             Tip.Instance.Tips("tip_version_lll");
             Assert.Equal("此版本未激活或激活数已满", Tip.Instance.GetComponentsInChildren<Text>().Last().text);

@@ -75,6 +75,27 @@ namespace DungeonChess.Tests
             hero.TakeOffEqp(0);
         }
 
+        [Fact]
+        public void ATooltipOpenedInTheWarehouseClosesOnATapEachTime()
+        {
+            Game.Home();
+            var stone = Item.Creat(ConfigDataBase.GetData<ItemConfig>("维生素A1"));
+            Game.Press(Home_Main.Instance, "warehouse");
+            Engine.Frame();
+            var cell = Warehouse.Instance.GetComponentsInChildren<ItemInWare>().Single(e => e.item == stone);
+            for (int opening = 0; opening < 2; opening++)
+            {
+                Game.Press(cell);
+                Engine.Frames(6);
+                Assert.True(InformData.Instance.Show);
+                Assert.NotNull(InformData.Instance.content.GetComponentInChildren<ItemGoWithInfrom>());
+                Game.Press(InformData.Instance, "content");
+                Engine.Frames(3);
+                Assert.False(InformData.Instance.Show);
+            }
+            DataWare.RemoveItem(stone);
+        }
+
         private static PointerEventData At(Vector2 p)
         {
             return new PointerEventData { position = p, pressPosition = p };
