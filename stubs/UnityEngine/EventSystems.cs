@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: pointer event data and the click and drag handler interfaces.
+// Stand-in for the Unity engine: pointer event data and the click, press and drag handler interfaces.
 namespace UnityEngine.EventSystems
 {
     public class PointerEventData
@@ -11,6 +11,16 @@ namespace UnityEngine.EventSystems
     public interface IPointerClickHandler
     {
         void OnPointerClick(PointerEventData eventData);
+    }
+
+    public interface IPointerDownHandler
+    {
+        void OnPointerDown(PointerEventData eventData);
+    }
+
+    public interface IPointerUpHandler
+    {
+        void OnPointerUp(PointerEventData eventData);
     }
 
     public interface IBeginDragHandler

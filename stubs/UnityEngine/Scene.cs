@@ -1,6 +1,6 @@
-// Stand-in for the Unity engine: scene loading. Scenes are not written: loading one destroys the
-// objects that DontDestroyOnLoad does not keep, sets the active scene and raises sceneLoaded, in
-// which the host builds what the scene holds.
+// Stand-in for the Unity engine: scene loading. Scenes are not written: loading one, at the start of
+// the next frame, destroys the objects that DontDestroyOnLoad does not keep, sets the active scene
+// and raises sceneLoaded, in which the host builds what the scene holds.
 using System.Linq;
 using UnityEngine.Events;
 
@@ -25,7 +25,13 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetActiveScene() { return active; }
 
+        /// <summary>Loads the scene at the start of the next frame, as the engine does.</summary>
         public static void LoadScene(string sceneName)
+        {
+            Engine.Later(0, () => Load(sceneName));
+        }
+
+        private static void Load(string sceneName)
         {
             foreach (GameObject go in GameObject.All.Where(g => g.transform.parent == null && !g.keep).ToList())
                 Object.DestroyImmediate(go);
@@ -39,7 +45,7 @@ namespace UnityEngine.SceneManagement
             AsyncOperation op = new AsyncOperation();
             Engine.Later(0, () =>
             {
-                LoadScene(sceneName);
+                Load(sceneName);
                 op.Complete();
             });
             return op;

@@ -140,7 +140,13 @@ namespace DungeonChess.Tests
             var hero = Game.HeroTurn();
             hero.SetProperty(GameProperty.nhp, -50);
             float hp = hero.GetProperty(GameProperty.nhp);
-            Game.Press(PharmacyBar.Instance.addPos.GetComponentInChildren<Pharmacy>());
+            // a long press shows the potion and uses none
+            var potion = PharmacyBar.Instance.addPos.GetComponentInChildren<Pharmacy>();
+            Game.Press(potion, hold: 0.6f);
+            Engine.Frames(6);
+            Assert.NotNull(InformData.Instance.content.GetComponentInChildren<ItemGoWithInfrom>());
+            Assert.Equal(2, DataWare.PharmacyDic.Values.Single());
+            Game.Press(potion);
             Assert.Equal(hp + 30, hero.GetProperty(GameProperty.nhp));
             Assert.Equal(1, DataWare.PharmacyDic.Values.Single());
         }

@@ -60,6 +60,10 @@ namespace DungeonChess.Tests
             EndBattle();
             UnityAction<Scene, LoadSceneMode> build = (s, m) =>
             {
+                if (s.name != scene)
+                {
+                    return;
+                }
                 UnityEngine.Object.Instantiate(Prefab.FromFile(Path.Combine(AppContext.BaseDirectory, "Scenes", scene + ".scene")));
                 if (loaded != null)
                 {
@@ -70,6 +74,7 @@ namespace DungeonChess.Tests
             try
             {
                 SceneManager.LoadScene(scene);
+                Engine.Frame();
             }
             finally
             {
@@ -136,12 +141,23 @@ namespace DungeonChess.Tests
 
         /// <summary>
         /// A tap on a UI control (the owner's object, or its child at path), as the engine's event
-        /// system gives it: to the click handlers there that are active and enabled.
+        /// system gives it: pointer down, up and click to the handlers there that are active and
+        /// enabled. A finger held for some seconds runs their frames between down and up.
         /// </summary>
-        public static void Press(Component owner, string path = null)
+        public static void Press(Component owner, string path = null, float hold = 0)
         {
             var go = path == null ? owner.gameObject : owner.transform.Find(path).gameObject;
-            foreach (var handler in go.GetComponents<MonoBehaviour>().Where(b => b.isActiveAndEnabled).OfType<IPointerClickHandler>())
+            Func<IEnumerable<MonoBehaviour>> live = () => go.GetComponents<MonoBehaviour>().Where(b => b.isActiveAndEnabled);
+            foreach (var handler in live().OfType<IPointerDownHandler>())
+            {
+                handler.OnPointerDown(new PointerEventData());
+            }
+            Engine.Frames((int)Math.Ceiling(hold / Engine.FixedStep));
+            foreach (var handler in live().OfType<IPointerUpHandler>())
+            {
+                handler.OnPointerUp(new PointerEventData());
+            }
+            foreach (var handler in live().OfType<IPointerClickHandler>())
             {
                 handler.OnPointerClick(new PointerEventData());
             }

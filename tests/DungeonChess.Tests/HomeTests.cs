@@ -212,7 +212,9 @@ namespace DungeonChess.Tests
         public void ReplacingASocketedStoneAsksFirstThenSwapsIt()
         {
             Game.Home();
-            var hero = Paladin;
+            // a paladin of its own, which keeps the stone
+            var hero = HeroData.Creat(ConfigDataBase.GetData<HeroConfig>("圣骑士"));
+            hero.actProperty[GameProperty.lv] = 1;
             var first = Item.Creat(ConfigDataBase.GetData<ItemConfig>("维生素A1"));
             var second = Item.Creat(ConfigDataBase.GetData<ItemConfig>("维生素A1"));
             HomeManager.Instance.ShowHeroInform(hero);
@@ -229,7 +231,6 @@ namespace DungeonChess.Tests
             Engine.Frames(3);
             Assert.Equal(second.config, hero.stones[2].config);
             Assert.NotSame(first, slot.item);
-            hero.RemoveStone(2);
         }
     }
 }

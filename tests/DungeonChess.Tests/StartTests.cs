@@ -7,6 +7,9 @@ namespace DungeonChess.Tests
 {
     public class StartTests
     {
+        // the tip the load scene showed as it came up
+        private static string loadTip;
+
         private static readonly UnityAction<Scene, LoadSceneMode> build = (s, m) =>
         {
             if (s.name == "start")
@@ -16,6 +19,7 @@ namespace DungeonChess.Tests
             else if (s.name == "load")
             {
                 Object.Instantiate(Prefab.FromFile(System.IO.Path.Combine(System.AppContext.BaseDirectory, "Scenes", "load.scene")));
+                loadTip = Object.FindObjectOfType<RandomTip>().content.text;
             }
         };
 
@@ -28,12 +32,10 @@ namespace DungeonChess.Tests
             Engine.Frames(2);
             Assert.Equal("1.0@1", StartSceneHost.VersionText());
 
+            loadTip = null;
             Object.FindObjectOfType<StartScene>().OnClick();
-            string loadTip = null;
             for (int i = 0; i < 600 && StartSceneHost.TipText() == null; i++)
             {
-                var tip = Object.FindObjectOfType<RandomTip>();
-                loadTip = tip != null ? tip.content.text : loadTip;
                 Engine.Frame();
             }
             SceneManager.sceneLoaded -= build;
@@ -57,8 +59,10 @@ namespace DungeonChess.Tests
             for (int tap = 0; tap < 2; tap++)
             {
                 Engine.Frames(2);
-                Object.FindObjectOfType<StartScene>().OnClick();
-                for (int i = 0; i < 600 && StartSceneHost.TipText() == null; i++)
+                var start = Object.FindObjectOfType<StartScene>();
+                start.OnClick();
+                // until the refusal brings back a new start scene with its tip
+                for (int i = 0; i < 600 && (start != null || StartSceneHost.TipText() == null); i++)
                 {
                     Engine.Frame();
                 }

@@ -57,22 +57,63 @@ namespace DungeonChess.Tests
         }
 
         [Fact]
-        public void TheTooltipShowsTheSuitWithItsWornAndMissingPieces()
+        public void ALongPressOnAWornEquipmentOrASocketedStoneShowsItsInformation()
         {
             Game.Home();
-            var hero = Paladin;
+            // a paladin of its own, which keeps the stone
+            var hero = HeroData.Creat(ConfigDataBase.GetData<HeroConfig>("圣骑士"));
+            hero.actProperty[GameProperty.lv] = 1;
             var sword = Equip.Creat(ConfigDataBase.GetData<EquipConfig>("长剑"), 1, 0);
             hero.WearEqp(sword, 0);
             HomeManager.Instance.ShowHeroInform(hero);
             Engine.Frames(3);
-            var inform = SuperResource.GetInstance("EqpInform").GetComponent<EqpInform>();
-            inform.Init(sword);
-            var suit = inform.GetComponentInChildren<SuitTitle>();
-            Assert.Equal("骑士套装", suit.title.text);
-            var pieces = suit.GetComponentsInChildren<UnityEngine.UI.Text>().Skip(1).ToList();
-            Assert.Equal(new[] { "长剑", "头盔" }, pieces.Select(p => p.text));
-            Assert.Equal(ColorConfig.GetColor("灰色"), pieces[1].color);
-            hero.TakeOffEqp(0);
+            var worn = Home_HeroInfrom.Instance.eqpsGrid[0].GetComponentInChildren<EqpInWare>();
+            var button = worn.GetComponent<SuperButton>();
+            var alow = SuperUIBase.AlowFun;
+            try
+            {
+                // refused in the Failure state and while AlowFun refuses
+                button.ButtonState = SupperButtonState.Failure;
+                Game.Press(worn, hold: 0.6f);
+                button.ButtonState = SupperButtonState.Normal;
+                SuperUIBase.AlowFun = () => false;
+                Game.Press(worn, hold: 0.6f);
+                SuperUIBase.AlowFun = alow;
+                Engine.Frames(6);
+                Assert.False(InformData.Instance.Show);
+
+                // the suit's worn piece is counted: listed first, not greyed
+                Game.Press(worn, hold: 0.6f);
+                Engine.Frames(6);
+                Assert.False(Home_EqpSelect.Instance.content.activeSelf);
+                var suit = InformData.Instance.content.GetComponentInChildren<SuitTitle>();
+                Assert.Equal("骑士套装", suit.title.text);
+                var pieces = suit.GetComponentsInChildren<UnityEngine.UI.Text>().Skip(1).ToList();
+                Assert.Equal(new[] { "长剑", "头盔" }, pieces.Select(p => p.text));
+                Assert.NotEqual(ColorConfig.GetColor("灰色"), pieces[0].color);
+                Assert.Equal(ColorConfig.GetColor("灰色"), pieces[1].color);
+                Game.Press(InformData.Instance, "content");
+                Engine.Frames(3);
+                // a short tap still opens the pick list
+                Game.Press(worn);
+                Assert.True(Home_EqpSelect.Instance.content.activeSelf);
+                Game.Press(Home_EqpSelect.Instance, "content/close");
+
+                var slot = Home_HeroInfrom.Instance.stones[0];
+                slot.SetItem(Item.Creat(ConfigDataBase.GetData<ItemConfig>("维生素A1")));
+                Game.Press(slot, hold: 0.6f);
+                Engine.Frames(6);
+                Assert.False(Home_ItemSelect.Instance.content.activeSelf);
+                Assert.NotNull(InformData.Instance.content.GetComponentInChildren<ItemGoWithInfrom>());
+                Game.Press(InformData.Instance, "content");
+                Engine.Frames(3);
+                Game.Press(slot);
+                Assert.True(Home_ItemSelect.Instance.content.activeSelf);
+            }
+            finally
+            {
+                SuperUIBase.AlowFun = alow;
+            }
         }
 
         [Fact]
