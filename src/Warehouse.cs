@@ -27,12 +27,14 @@ public class Warehouse : SingleGameObject<Warehouse>
 
     protected override void Init()
     {
-        // Init builds the equipment page once; OnEnable then shows items.
+        // Init turns the equipment tab on first; OnEnable then shows items.
         Switch(1);
     }
 
     private void OnEnable()
     {
+        // Each opening rebuilds the equipment page too, so it holds the equipment as it is now.
+        EqpPage();
         Switch(0);
     }
 

@@ -38,6 +38,42 @@ namespace DungeonChess.Tests
         }
 
         [Fact]
+        public void AnEquipmentWornSinceTheWarehouseWasBuiltStaysWornWhenItIsLeft()
+        {
+            Game.Ready();
+            // held when the home scene comes up
+            var sword = Equip.Creat(ConfigDataBase.GetData<EquipConfig>("长剑"), 1, 0);
+            Game.Home();
+            var hero = Paladin;
+            Game.Press(Home_Main.Instance, "warehouse");
+            Engine.Frame();
+            Game.Press(Warehouse.Instance, "back");
+            HomeManager.Instance.ShowHeroInform(hero);
+            Engine.Frames(3);
+            Game.Press(Home_HeroInfrom.Instance.eqpsGrid[(int)EqpType.Weapon]);
+            Game.Press(Home_EqpSelect.Instance.addPos.GetComponentsInChildren<EqpInWare>().Single(e => e.equip == sword));
+            Engine.Frame();
+            try
+            {
+                Game.Press(Home_HeroInfrom.Instance, "back");
+                Game.Press(HomeManager.Instance.uiPart[1], "back");
+                Game.Press(Home_Main.Instance, "warehouse");
+                Engine.Frame();
+                Game.Press(Warehouse.Instance, "back");
+                Engine.Frames(2);
+                Assert.Same(sword, hero.equips[0]);
+                Assert.DoesNotContain(sword, DataWare.eqps);
+                // as the save holds it
+                Assert.DoesNotContain(sword.saver.SaveKey, PlayerPrefs.GetString("DungeonChess"));
+                Assert.Contains(sword.saver.SaveKey, PlayerPrefs.GetString(hero.saver.SaveKey));
+            }
+            finally
+            {
+                hero.TakeOffEqp(0);
+            }
+        }
+
+        [Fact]
         public void AHelmetWithNoHeroLimitIsOfferedToEveryHero()
         {
             Game.Home();
