@@ -724,10 +724,11 @@ public class ActiveSkill : IActiveSkill
                 foreach (var t in user.ActiveSkills)
                 {
                     var c = t as ActiveSkill;
-                    // Skills that carry RapidCd themselves are never refreshed. An argument <= 0
-                    // resets their cooldowns fully, otherwise it subtracts the argument. The value
-                    // is not clamped here, so it can go negative until the next round tick.
-                    if (c != null && !c.config.skill_effect.Contains(SkillEffect.RapidCd))
+                    // Skills that carry RapidCd themselves are never refreshed; a skill with no
+                    // effect list is. An argument <= 0 resets their cooldowns fully, otherwise it
+                    // subtracts the argument. The value is not clamped here, so it can go negative
+                    // until the next round tick.
+                    if (c != null && (c.config.skill_effect == null || !c.config.skill_effect.Contains(SkillEffect.RapidCd)))
                     {
                         if (config.arg_float[i, 0] <= 0)
                         {

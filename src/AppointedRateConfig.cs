@@ -35,7 +35,7 @@ public  class AppointedRateConfig : ConfigDataBase
     /// and the board star gap adds one more. The sum is divided by max_hero, so sending fewer
     /// heroes lowers the rate. The potion bonus is added only when the result is above 0.5. Rows
     /// are looked up by exact count, and a missing row falls back to the last row, or to the first
-    /// for a negative level gap. A max_hero of 0 divides by zero.
+    /// for a negative level or star gap. A max_hero of 0 divides by zero.
     /// </summary>
     public static float GetRate(List<HeroData> heros, TaskConfig task, int phmarcyCount)
     {
@@ -66,7 +66,7 @@ public  class AppointedRateConfig : ConfigDataBase
         AppointedRateConfig config3 = ConfigDataBase.GetDataByProperty<AppointedRateConfig>("count", m);
         if (config3 == null)
         {
-            config3 = list[list.Count - 1];
+            config3 = m >= 0 ? list[list.Count - 1] : list[0];
         }
         rate += config3.broad_rate;
         // Example: two heroes with max_hero 4 summing to 1.2 gives 0.3.

@@ -35,8 +35,9 @@ public class EffectCreator
     }
     /// <summary>
     /// Starts the next queued order only when idle, then drops lasers whose keeper reports its time
-    /// as done. Returns false, and whether that keeps the frame callback registered is decided by
-    /// SuperTimer.
+    /// as done. Returns true once nothing is queued, playing or lit, which drops it from the frame
+    /// functions, so a creator no longer in use is not kept alive by them; OpenFire registers it
+    /// again.
     /// </summary>
     bool Update(object arg)
     {
@@ -52,7 +53,7 @@ public class EffectCreator
         {
             laserDic.Remove(k);
         }
-        return false;
+        return !firing && orderList.Count == 0 && laserDic.Count == 0;
     }
     //开火时需要配置Layer层
     public IEnumerator OpenFire(List<ISearch> targets, List<float> mul = null)
@@ -78,6 +79,7 @@ public class EffectCreator
             y = damageMul
         };
         orderList.Add(order);
+        SuperTimer.TryRegisterFrameFunction(Update);
     }
 
 

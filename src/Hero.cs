@@ -268,6 +268,7 @@ public class Hero : Onto, ICharacter, ISuperTouchRecever, IRounder, ISearch
 
     void OnDestroy()
     {
+        AllHeros.Remove(this);
         foreach (var skill in ActiveSkills) {
             skill.DestroySelf();
         }
@@ -314,11 +315,12 @@ public class Hero : Onto, ICharacter, ISuperTouchRecever, IRounder, ISearch
 
         // Damage is applied as a negative delta, so it also passes through the IncValuePipe of the
         // states.
+        bool alive = !Dead;
         SetProperty(GameProperty.nhp, -dmg.damage);
 
         // SetProperty may have just set Dead, and the death message is posted from here with the
-        // killer attached.
-        if (Dead) {
+        // killer attached, once: a hit on a hero already dying posts nothing.
+        if (alive && Dead) {
             DeadReason dr = new DeadReason();
             dr.who = this;
             dr.killer = dmg.source;

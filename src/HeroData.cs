@@ -315,12 +315,13 @@ public class HeroData
     /// </summary>
     public void RemoveStone(int index)
     {
-        // The stone stats are subtracted before the stone is destroyed. Its key in stoneKeys is
-        // left as it is.
+        // The stone stats are subtracted before the stone is destroyed, and its key leaves
+        // stoneKeys with it.
         this.actProperty -= stones[index].property;
 
         this.stones[index].DestroySelf();
         this.stones[index] = null;
+        saver.stoneKeys[index] = null;
         Save();
     }
     /// <summary>

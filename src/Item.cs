@@ -33,7 +33,8 @@ public class Item
     public float Rank
     {
         // Average position of each rolled value within its range, 0 at the minimum and 1 at the
-        // maximum. For example, a roll of 15 in 10~20 gives 5/10 = 0.5.
+        // maximum. For example, a roll of 15 in 10~20 gives 5/10 = 0.5. A fixed stat (minimum
+        // equal to maximum) is always rolled at its best, so it counts as 1.
         get
         {
             List<double> list1 = new List<double>();
@@ -47,8 +48,7 @@ public class Item
             for ( int i = 0; i < list1.Count; i++ )
             {
                 float add = (float)(list1[i] + list2[i]);
-                // A range whose minimum equals its maximum divides zero by zero here.
-                temp += (float)list2[i] / add;
+                temp += add == 0 ? 1 : (float)list2[i] / add;
             }
 
             // With no rolled stats the count is zero and the result is not a number.

@@ -517,10 +517,18 @@ public class MessengeBulider
     public void RemoveAllListener()
     {
         LegalityCheck();
-        // Every recorded pair must still be registered in the hub. If one was removed elsewhere,
-        // for instance by a Post dropping it after CheckDelegate fails, RemoveListener throws and
-        // msgList is left uncleared.
-        msgList.ForEach(xy => MessengerInternal.RemoveListener(xy.x, xy.y));
+        // A recorded pair may no longer be registered in the hub, for instance when a Post dropped
+        // it after CheckDelegate failed; it is skipped, and the others are still removed.
+        msgList.ForEach(xy =>
+        {
+            try
+            {
+                MessengerInternal.RemoveListener(xy.x, xy.y);
+            }
+            catch (MessengerInternal.ListenerException)
+            {
+            }
+        });
         msgList.Clear();
     }
     /// <summary>

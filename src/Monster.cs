@@ -415,11 +415,12 @@ public class Monster : Onto, ICharacter, ISuperTouchRecever, IRounder, ISearch {
         }
         dmg = dmg.source.StatesContainer.Aggregate(dmg, (current, state) => state.DamagePipeSlef(current));
         dmg = StatesContainer.Aggregate(dmg, (Damage current, State state) => state.DamagePipeTarget(current));
+        bool alive = !Dead;
         SetProperty(GameProperty.nhp, -dmg.damage);
         ai.OnUnderAttack(dmg);
         // Dead can be set by the SetProperty call above, so the kill message is posted from here
-        // with the killer.
-        if (Dead) {
+        // with the killer, once: a hit on a monster already dying posts nothing.
+        if (alive && Dead) {
             DeadReason deadReason = new DeadReason() {
                 who = this,
                 killer = dmg.source,

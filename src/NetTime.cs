@@ -84,7 +84,8 @@ public static class NetTime
         }
         else
         {
-            IsDone = 1;
+            // Success is set only once the reply is read; a reply that fails to parse ends the
+            // coroutine here, and the timeout check ends the request.
             if (index == 0)
             {
                 CurrentTime = ParseXml(_www.text);
@@ -93,6 +94,7 @@ public static class NetTime
             {
                 CurrentTime = SuperTimer.Parse(_www.text);
             }
+            IsDone = 1;
         }
 
         _www.Dispose();

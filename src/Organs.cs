@@ -54,12 +54,13 @@ public class Organs : MonoBehaviour
     }
 
     /// <summary>
-    /// Leaves the cap list at once, but the object shrinks and is destroyed over the following
-    /// frames.
+    /// Leaves the cap list and stops sensing at once, but the object shrinks and is destroyed over
+    /// the following frames.
     /// </summary>
     public void Disarm()
     {
         allOrgans[config].Remove(this);
+        MessengeBulider.Remove(this);
         SuperTimer.CoroutineStart(WaitDestroy(), this);
     }
 

@@ -118,8 +118,9 @@ public class RPN {
     /// inc 是否增量计算 只增量计算速度，动画播完时才真正设置属性
     /// </summary>
     private float Calculate(bool inc) {
-        // numStack is a field and is not cleared here; an exception partway through can leave
-        // values for the next call.
+        // numStack is a field: it starts empty on each call, so an exception partway through
+        // leaves nothing for the next one.
+        numStack.Clear();
         foreach (string rpn in rpnStr) {
             int interpret = Judg(rpn);
             if (interpret == 0) {

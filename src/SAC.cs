@@ -6,7 +6,7 @@ using cn.bmob.io;
 public class SAC : SaveLocal
 {
     /// <summary>
-    /// Clearance count keyed by a long id.
+    /// Clearance count keyed by an id, as text: a save's dictionary keys can only be strings.
     /// </summary>
-    public Dictionary<long, int> clearanceCount;
+    public Dictionary<string, int> clearanceCount;
 }

@@ -96,11 +96,17 @@ public class Stage : SingleGameObject<Stage>
     }
 
     /// <summary>
-    /// Stops the camera coroutine so it never drives the camera after this stage object is gone.
+    /// Stops the camera coroutine so it never drives the camera after this stage object is gone. A
+    /// battle still open when the scene goes (a failed time sync goes back to the start) is cleared,
+    /// so its units and rounds are not carried into the next battle.
     /// </summary>
     private void OnDestroy()
     {
         SuperTimer.CoroutineStop("CameraFocus", CoroutineStopMode.Normal);
+        if (roomContainer != null)
+        {
+            StageClear();
+        }
 
         MessengeBulider.Remove(this);
     }

@@ -107,6 +107,65 @@ namespace DungeonChess.Tests
         }
 
         [Fact]
+        public void ARapidCooldownRefreshesTheUsersOtherSkillsAndItsTurn()
+        {
+            Game.Battle("圣骑士");
+            var hero = Game.HeroTurn();
+            var heal = hero.ActiveSkills.First(s => s.SkillName == "圣光");
+            heal.ResidualCd = 2;
+            // a skill with no effect list of its own sits beside it
+            var plain = new ActiveSkill(Game.Row<ActiveSkillConfig>("{ \"key\": \"plain\", \"cd\": 3, \"skill_effect\": null }"), hero);
+            plain.ResidualCd = 3;
+            hero.ActiveSkills.Add(plain);
+            var rapid = new ActiveSkill(Game.Row<ActiveSkillConfig>("{ \"key\": \"rapid\", \"carry\": [0, 0], \"target_count\": 1, \"skill_effect\": [\"RapidCd\"], \"arg_float\": [[0]] }"), hero);
+            rapid.Use(null);
+            Engine.Frames(30);
+            Assert.Equal(0, heal.ResidualCd);
+            Assert.Equal(0, plain.ResidualCd);
+            Assert.False(hero.Acted);
+        }
+
+        // A skill left to the collector once it is destroyed.
+        private static System.WeakReference DestroyedSkill(Hero hero)
+        {
+            var skill = new ActiveSkill(ConfigDataBase.GetData<ActiveSkillConfig>("斩击"), hero);
+            skill.DestroySelf();
+            return new System.WeakReference(skill);
+        }
+
+        [Fact]
+        public void ADestroyedSkillIsFreedWithItsEffectCreator()
+        {
+            var hero = Game.Battle("圣骑士")[0];
+            var skill = DestroyedSkill(hero);
+            Engine.Frames(2);
+            System.GC.Collect();
+            System.GC.WaitForPendingFinalizers();
+            System.GC.Collect();
+            Assert.False(skill.IsAlive);
+        }
+
+        [Fact]
+        public void AHeroHitAgainWhileDyingDiesOnce()
+        {
+            var hero = Game.Battle("圣骑士")[0];
+            var monster = Monster.AllMonster.First();
+            int deaths = 0;
+            System.Action<DeadReason> count = dr => deaths += dr.who == hero ? 1 : 0;
+            MessengerCenter<DeadReason>.AddListener(MSG_Charcter.Die, count);
+            try
+            {
+                hero.UnderAttack(new Damage { damage = 100000, source = monster, target = hero });
+                hero.UnderAttack(new Damage { damage = 100000, source = monster, target = hero });
+            }
+            finally
+            {
+                MessengerCenter<DeadReason>.RemoveListener(MSG_Charcter.Die, count);
+            }
+            Assert.Equal(1, deaths);
+        }
+
+        [Fact]
         public void APassiveSkillKeepsItsStateOnTheHero()
         {
             Game.EndBattle();

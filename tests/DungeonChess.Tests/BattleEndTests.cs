@@ -164,6 +164,19 @@ namespace DungeonChess.Tests
         }
 
         [Fact]
+        public void ABattleLeftByASceneSwitchLeavesNothingToTheNextBattle()
+        {
+            Game.Battle("圣骑士");
+            // the time sync on resume fails and goes back to the start scene, as BackAndTip does
+            SceneManager.LoadScene("start");
+            Engine.Frames(2);
+            Assert.Empty(Hero.AllHeros);
+            var hero = Game.Battle("圣骑士")[0];
+            Assert.Same(hero, Game.HeroTurn());
+            Assert.Equal(new[] { hero }, Hero.AllHeros);
+        }
+
+        [Fact]
         public void ASecondBattleStartsItsRoundsFromNothing()
         {
             // the first battle ends with the counter's turn near
@@ -198,7 +211,12 @@ namespace DungeonChess.Tests
             float hp = monster.GetProperty(GameProperty.nhp);
             monster.BlowGrid = grid;
             // 10 physical, less the monster's defence
-            Assert.Equal(hp - (10 - monster.GetProperty(GameProperty.def)), monster.GetProperty(GameProperty.nhp));
+            hp -= 10 - monster.GetProperty(GameProperty.def);
+            Assert.Equal(hp, monster.GetProperty(GameProperty.nhp));
+            // stepping off and on again while it shrinks sets off nothing
+            monster.BlowGrid = grid.GetDistance(1, 1).First(g => g.IsEmpty && g.onto == null);
+            monster.BlowGrid = grid;
+            Assert.Equal(hp, monster.GetProperty(GameProperty.nhp));
             Engine.Frames(30);
             Assert.True(trap == null);
         }

@@ -77,6 +77,18 @@ namespace DungeonChess.Tests
             MessengerCenter<int>.Post("FrameworkTests.Post", 3);
             Assert.Equal(2, listener.heard);
             Assert.ThrowsAny<System.Exception>(() => MessengerCenter<int>.Post("FrameworkTests.Post", 3, MessengerMode.REQUIRE_LISTENER));
+
+            // a builder whose listener a Post dropped still removes its others
+            var gone = new GameObject("gone").AddComponent<Listener>();
+            int kept = 0;
+            var builder = MessengeBulider.Create("FrameworkTests.Builder");
+            builder.AddListener<int>("FrameworkTests.Gone", gone.Hear);
+            builder.AddListener<int>("FrameworkTests.Kept", n => kept += n);
+            Object.DestroyImmediate(gone.gameObject);
+            MessengerCenter<int>.Post("FrameworkTests.Gone", 1);
+            MessengeBulider.Remove("FrameworkTests.Builder");
+            MessengerCenter<int>.Post("FrameworkTests.Kept", 4);
+            Assert.Equal(0, kept);
         }
 
         [Fact]

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using LitJson;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -49,6 +51,19 @@ namespace DungeonChess.Tests
                 // the player reads the result before tapping on: effects under way finish
                 Engine.Frames(60);
             }
+        }
+
+        /// <summary>
+        /// A config row read from JSON as SuperConfig reads the tables, for a row the data has not.
+        /// </summary>
+        public static T Row<T>(string json) where T : ConfigDataBase
+        {
+            Ready();
+            var joins = new List<Action>();
+            var read = typeof(SuperConfig).GetMethod("ReadRow", BindingFlags.NonPublic | BindingFlags.Static);
+            var row = (T)read.Invoke(null, new object[] { typeof(T), JsonMapper.ToObject(json), joins });
+            joins.ForEach(join => join());
+            return row;
         }
 
         /// <summary>

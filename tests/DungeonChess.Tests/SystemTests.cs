@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using LitJson;
 using UnityEngine;
@@ -63,6 +64,13 @@ namespace DungeonChess.Tests
             hero.RemoveStone(1);
             hero.actProperty[GameProperty.lv] = 1;
             hero.Save();
+            // a removed stone is gone from the save too
+            Assert.Null(HeroData.Load(hero.saver.SaveKey).stones[1]);
+
+            // the clearance counts save and load back
+            var clearance = new SAC { clearanceCount = new Dictionary<string, int> { { "7", 2 } } };
+            clearance.Save(true);
+            Assert.Equal(2, SaveLocal.Load<SAC>(clearance.SaveKey).clearanceCount["7"]);
 
             // a hero whose normal skill is among its own comes back with every skill
             var ranger = HeroData.Creat(ConfigDataBase.GetData<HeroConfig>("游侠"));

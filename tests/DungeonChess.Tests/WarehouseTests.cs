@@ -252,6 +252,9 @@ namespace DungeonChess.Tests
             }
             var low = Item.Creat(ConfigDataBase.GetData<ItemConfig>("维生素A1"));
             var best = Item.Creat(ConfigDataBase.GetData<ItemConfig>("维生素A1"), true);
+            // a fixed stat counts as its best roll: with the other stat at its least, the rank is 0.5
+            var halfway = Item.Creat(Game.Row<ItemConfig>("{ \"key\": \"fixed\", \"name\": \"item_name_维生素A1\", \"des\": \"item_des_维生素A1\", \"icon\": \"icon\", \"sell\": 5, \"type\": \"Vitamin\", \"arg_property\": [[\"hp\", \"def\"]], \"arg_int_between\": [[[5, 5], [1, 3]]] }"));
+            halfway.saver.properyDic["def"] = 1;
             int money = DataWare.Money;
             Game.Press(Home_Main.Instance, "warehouse");
             Game.Press(Object.FindObjectOfType<Seller>());
@@ -259,7 +262,8 @@ namespace DungeonChess.Tests
             Engine.Frames(3);
             Assert.Equal(low.Rank <= 0.65f, !DataWare.items.Contains(low));
             Assert.Contains(best, DataWare.items);
-            Assert.Equal(money + (low.Rank <= 0.65f ? low.config.sell : 0), DataWare.Money);
+            Assert.DoesNotContain(halfway, DataWare.items);
+            Assert.Equal(money + (low.Rank <= 0.65f ? low.config.sell : 0) + 5, DataWare.Money);
         }
     }
 }
