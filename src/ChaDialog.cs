@@ -65,9 +65,8 @@ public class ChaDialog : MonoBehaviour
         }
         if (use == null)
         {
+            // An unknown name drops this request only.
             Debug.LogWarning("一个不存在的角色:   " + cha);
-            // An unknown name drops the whole queue, not just this request.
-            orderList.Clear();
             return;
         }
         orderList.Add(new XYZ<ICharacter, string, string>(use, content, face));
@@ -148,6 +147,17 @@ public class ChaDialog : MonoBehaviour
         }
         // Screen-space UI tracks the speaker's world position every frame.
         transform.position = Camera.main.WorldToScreenPoint(follow.position);
+    }
+
+    void OnDestroy()
+    {
+        // Destroyed while it shows, the bubble has gone with its battle's scene, and so have the
+        // speakers of the queue: it is emptied, so the next battle's dialogs show.
+        if (playing && orderList.Count > 0 && ReferenceEquals(orderList[0], arg))
+        {
+            playing = false;
+            orderList.Clear();
+        }
     }
     #endregion
 

@@ -52,6 +52,11 @@ public class CharacterInform : SingleGameObject<CharacterInform>
     #region 生成界面
     public void Show(ICharacter cha, int page = 0)
     {
+        // Shown for another character while open, the panel first drops the last one's entries.
+        if (Open)
+        {
+            Close();
+        }
         // The flag and active state change together; Close resets both.
         if (!Open)
         {

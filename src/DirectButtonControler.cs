@@ -16,7 +16,8 @@ public class DirectButtonControler : MonoBehaviour
         List<MapGrid> list = new List<MapGrid>() { hero.BlowGrid.GetAdj(2), hero.BlowGrid.GetAdj(3), hero.BlowGrid.GetAdj(4), hero.BlowGrid.GetAdj(1) };
         for (int i = 0; i < list.Count; i++)
         {
-            // Buttons are only ever hidden here. Nothing in this loop shows them again.
+            // An arrow is hidden toward a blocked, missing or occupied cell and while the target
+            // mask is open, and shown again once its cell is free.
             if (list[i] == null || !list[i].IsEmpty || SingleGameObject<TargetSelectMask>.Instance.Open)
             {
                 directButtons[i].SetState(false);
@@ -32,6 +33,7 @@ public class DirectButtonControler : MonoBehaviour
                 directButtons[i].SetState(false);
                 continue;
             }
+            directButtons[i].SetState(true);
         }
     }
     /// <summary>

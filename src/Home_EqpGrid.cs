@@ -171,6 +171,8 @@ public class Home_EqpGrid : MonoBehaviour
                 blowHeroData.WearEqp(e, index);
 
                 SetEqpIcon(e, true);
+                plusActive = false;
+                plus.enabled = false;
 
                 SingleGameObject<Home_EqpSelect>.Instance.Close();
             }

@@ -50,6 +50,10 @@ public class Home_stone : MonoBehaviour
         this.index = index;
         blowHeroData = hero;
         SuperTool.ClearChild(itemPos);
+        // The slot starts empty, so nothing of the hero shown before is kept.
+        item = null;
+        plusActive = false;
+        plus.enabled = false;
         int l = (int)hero.actProperty[GameProperty.lv];
         // A level of zero or less is a locked hero, which has no stone requirements.
         if (l <= 0) return;

@@ -34,6 +34,8 @@ public class MsgBox : SingleGameObject<MsgBox>
 
     public void Ok()
     {
+        // A second press before the answer runs replaces the first, so it runs once.
+        SuperTimer.CoroutineStop(this);
         SuperTimer.CoroutineStart(Wait(true), this);
     }
 
@@ -41,6 +43,8 @@ public class MsgBox : SingleGameObject<MsgBox>
     {
         // Waits two frames so the button click finishes before the callback runs.
         yield return SuperTimer.WaitFrame(2);
+        // Hidden before the callback, so a box that the callback opens stays to be answered.
+        contaniner.SetActive(false);
         if (isOk)
         {
             if (ok != null)
@@ -55,13 +59,11 @@ public class MsgBox : SingleGameObject<MsgBox>
                 cancel();
             }
         }
-
-        // Hidden after the callback, so a callback that opens a new box has its box closed here.
-        contaniner.SetActive(false);
     }
 
     public void Cancel()
     {
+        SuperTimer.CoroutineStop(this);
         SuperTimer.CoroutineStart(Wait(false), this);
     }
 }

@@ -56,11 +56,14 @@ public class SuperScrool : MonoBehaviour,IDragHandler, IBeginDragHandler, IEndDr
     #region 如果嵌套Scroll 这里禁用子类的再激活父类的 省的只能按一个方向滑动
     public void OnBeginDrag(PointerEventData eventData)
     {
-        // Looks up the nearest ScrollRect above this one on the first drag only, then caches it.
+        // Looks up the nearest ScrollRect above this one until one is found, then caches it.
         if (parentScrollRect == null && autoGetParentScroll)
         {
             parentScrollRect = SuperTool.GetComponentUpward<ScrollRect>(transform.parent);
-            SetParent();
+            if (parentScrollRect != null)
+            {
+                SetParent();
+            }
         }
 
         // Drag direction comes from the total movement since press, not from the last frame.

@@ -85,11 +85,12 @@ public class TargetSelectMask : SingleGameObject<TargetSelectMask>, ISuperTouchR
     public void On_Click(TouchInfrom tf)
     {
         ISearch target = null;
-        // Only a hit on a spawned hollow yields a target. A click anywhere else posts Select with
-        // a null target.
-        if (tf.FirstTouchGameObject(this).name == "Target_Hollows(Clone)")
+        // Only a hit on a spawned hollow yields a target, whatever else of this mask is hit with
+        // it. A click anywhere else posts Select with a null target.
+        GameObject hollowHit = Array.Find(tf.AllTouchGameObject(this), go => go.name == "Target_Hollows(Clone)");
+        if (hollowHit != null)
         {
-            int index = hollowGoList.IndexOf(tf.FirstTouchGameObject(this));
+            int index = hollowGoList.IndexOf(hollowHit);
             target = targets[index];
         }
         // HideMask clears hollowGoList, so the index has to be read before this call.

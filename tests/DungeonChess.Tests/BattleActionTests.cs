@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -99,7 +100,10 @@ namespace DungeonChess.Tests
             Game.Press(SkillBar.Instance.pos.GetComponentsInChildren<SkillFrame>().Single(f => f.skillName.text == "圣光"));
             Engine.Frame();
             Assert.True(TargetSelectMask.Instance.Open);
-            Game.Tap(TargetSelectMask.Instance.hollowPos.GetChild(0).position);
+            // the hollow at the mask's own depth, so the tap hits both
+            var hollow = TargetSelectMask.Instance.hollowPos.GetChild(0);
+            hollow.position = new Vector3(hollow.position.x, hollow.position.y, TargetSelectMask.Instance.mask.transform.position.z);
+            Game.Tap(hollow.position);
             Engine.Frames(60);
             Assert.False(TargetSelectMask.Instance.Open);
             Assert.True(hero.GetProperty(GameProperty.nhp) > hp);
@@ -151,7 +155,7 @@ namespace DungeonChess.Tests
             var hero = Game.Battle("圣骑士")[0];
             var monster = Monster.AllMonster.First();
             int deaths = 0;
-            System.Action<DeadReason> count = dr => deaths += dr.who == hero ? 1 : 0;
+            System.Action<DeadReason> count = dr => deaths += dr.who == (ICharacter)hero ? 1 : 0;
             MessengerCenter<DeadReason>.AddListener(MSG_Charcter.Die, count);
             try
             {
@@ -223,6 +227,12 @@ namespace DungeonChess.Tests
             var health = CharacterInform.Instance.propertyFrame.proPos.GetComponentsInChildren<PropertyPair>().First();
             Assert.Equal((int)hero.GetProperty(GameProperty.nhp) + "/" + (int)hero.GetProperty(GameProperty.hp), health.p_value.text);
             Assert.Equal(hero.ActiveSkills.Count + hero.PassiveSkills.Count, CharacterInform.Instance.skillFramePos.GetComponentsInChildren<SkillInform>().Length);
+            // shown for a monster while open, it lists the monster's alone
+            var monster = Monster.AllMonster.First();
+            CharacterInform.Instance.Show(monster);
+            Engine.Frame();
+            Assert.Empty(CharacterInform.Instance.stateFramePos.GetComponentsInChildren<StateInform>());
+            Assert.Equal(monster.ActiveSkills.Count + monster.PassiveSkills.Count, CharacterInform.Instance.skillFramePos.GetComponentsInChildren<SkillInform>().Length);
         }
 
         [Fact]
@@ -336,6 +346,48 @@ namespace DungeonChess.Tests
             heros[0].Dead = true;
             Engine.Frames(10);
             Assert.Contains(InformData.Instance.GetComponentsInChildren<ChaDialog>(), d => d.text.text == "第二句");
+        }
+
+        [Fact]
+        public void TheDialogQueueMovesOnPastAnUnknownSpeakerAndAnEndedBattle()
+        {
+            var heros = Game.Battle("圣骑士", "游侠");
+            Game.HeroTurn();
+            ChaDialog.SetDialog(heros[0], "第一句");
+            ChaDialog.SetDialog(heros[1], "第二句");
+            Engine.Frames(5);
+            ChaDialog.SetDialog("无名氏", "第三句");
+            Engine.Frames(120);
+            Assert.Contains(InformData.Instance.GetComponentsInChildren<ChaDialog>(), d => d.text.text == "第二句");
+
+            // the time sync on resume fails and goes back to the start with the dialog on screen;
+            // the next battle's dialogs show
+            SceneManager.LoadScene("start");
+            Engine.Frames(2);
+            var hero = Game.Battle("圣骑士")[0];
+            ChaDialog.SetDialog(hero, "下一战");
+            Engine.Frames(5);
+            Assert.Contains(InformData.Instance.GetComponentsInChildren<ChaDialog>(), d => d.text.text == "下一战");
+        }
+
+        [Fact]
+        public void AnArrowRoundAHeroHidesTowardATakenCellAndShowsOnceItIsFree()
+        {
+            Game.Battle("圣骑士");
+            var hero = Game.HeroTurn();
+            // the arrows are left, down, right and up
+            int[] sides = { 2, 3, 4, 1 };
+            int side = System.Array.FindIndex(sides, s => hero.BlowGrid.GetAdj(s) != null && hero.BlowGrid.GetAdj(s).onto == null);
+            var cell = hero.BlowGrid.GetAdj(sides[side]);
+            var arrow = hero.GetComponentInChildren<DirectButtonControler>().directButtons[side].moveButtom;
+            bool empty = cell.IsEmpty;
+            cell.IsEmpty = false;
+            Engine.Frame();
+            Assert.False(arrow.activeSelf);
+            cell.IsEmpty = true;
+            Engine.Frame();
+            Assert.True(arrow.activeSelf);
+            cell.IsEmpty = empty;
         }
     }
 }

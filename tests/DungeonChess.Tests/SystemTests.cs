@@ -114,6 +114,24 @@ namespace DungeonChess.Tests
             Assert.True(cancel);
             Assert.False(ok);
             Assert.False(MsgBox.Instance.Show);
+
+            // a double tap on ok answers once, and a box that the answer opens stays to be answered
+            int oks = 0;
+            bool second = false;
+            MsgBox.Instance.SetContent("确定?", () =>
+            {
+                oks++;
+                MsgBox.Instance.SetContent("再确定?", () => second = true);
+            });
+            Game.Press(MsgBox.Instance, "contaniner/ok");
+            Game.Press(MsgBox.Instance, "contaniner/ok");
+            Engine.Frames(3);
+            Assert.Equal(1, oks);
+            Assert.True(MsgBox.Instance.Show);
+            Game.Press(MsgBox.Instance, "contaniner/ok");
+            Engine.Frames(3);
+            Assert.True(second);
+            Assert.False(MsgBox.Instance.Show);
         }
 
         [Fact]

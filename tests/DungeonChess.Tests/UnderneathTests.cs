@@ -81,6 +81,16 @@ namespace DungeonChess.Tests
             handOff.OnBeginDrag(along);
             Assert.True(innerRect.enabled);
             Assert.False(outer.enabled);
+
+            // with no list above it, a list turns to the drag's own axis
+            var alone = new GameObject("alone").AddComponent<ScrollRect>();
+            alone.horizontal = false;
+            var own = alone.gameObject.AddComponent<SuperScrool>();
+            own.autoGetParentScroll = true;
+            Engine.Frame();
+            own.OnBeginDrag(down);
+            Assert.True(alone.horizontal);
+            Assert.False(alone.vertical);
         }
 
         [Fact]

@@ -190,6 +190,7 @@ namespace DungeonChess.Tests
         {
             Game.Home();
             var helmet = Equip.Creat(ConfigDataBase.GetData<EquipConfig>("头盔"), 1, 0);
+            var another = Equip.Creat(ConfigDataBase.GetData<EquipConfig>("头盔"), 1, 0);
             Game.Press(Home_Main.Instance, "warehouse");
             Game.Press(Warehouse.Instance, "eqpTab");
             Engine.Frame();
@@ -204,12 +205,30 @@ namespace DungeonChess.Tests
 
             var seller = Object.FindObjectOfType<Seller>();
             seller.transform.position = new Vector3(900, 900, 0);
+            int enters = 0;
+            seller.GetComponent<SuperDragReceiver>().onEnter.AddListener(d => enters++);
+            // a drag begun while taps are refused drops nothing
+            var alow = SuperUIBase.AlowFun;
+            SuperUIBase.AlowFun = () => false;
+            try
+            {
+                Drag(cell.GetComponent<SuperDrag>(), new Vector2(900, 900));
+            }
+            finally
+            {
+                SuperUIBase.AlowFun = alow;
+            }
+            Assert.Contains(helmet, DataWare.eqps);
             int money = DataWare.Money;
             Drag(cell.GetComponent<SuperDrag>(), new Vector2(900, 900));
             Engine.Frame();
             Assert.Equal(money + helmet.config.sell, DataWare.Money);
             Assert.DoesNotContain(helmet, DataWare.eqps);
             Assert.True(cell == null);
+            // the next drag over the seller enters it again
+            var next = Warehouse.Instance.GetComponentsInChildren<EqpInWare>().Single(e => e.equip == another);
+            Drag(next.GetComponent<SuperDrag>(), new Vector2(900, 900));
+            Assert.Equal(2, enters);
         }
 
         [Fact]

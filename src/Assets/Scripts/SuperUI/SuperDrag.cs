@@ -80,6 +80,11 @@ namespace Assets.Scripts.SuperUI
 
         public void OnEndDrag(PointerEventData eventData)
         {
+            // A refused gesture ends with no end and no drop either.
+            if (dragControl == false)
+            {
+                return;
+            }
             onEndDrag.Invoke(eventData);
 
             // Built in receiver order, up to and including the first occluding hit. It is still

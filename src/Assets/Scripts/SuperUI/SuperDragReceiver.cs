@@ -85,6 +85,8 @@ namespace Assets.Scripts.SuperUI
         }
         public void DragDown(SuperDrag drag)
         {
+            // A drop ends the crossing, so the next drag over this receiver enters it again.
+            isEnter = false;
             onDrop.Invoke(drag);
         }
     }
