@@ -6,7 +6,7 @@ using Xunit;
 
 namespace DungeonChess.Tests
 {
-    public class UnderneathTests : System.IDisposable
+    public class FormulaAndControlTests : System.IDisposable
     {
         public void Dispose()
         {

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace DungeonChess.Tests
 {
-    public class BattleJobTests : System.IDisposable
+    public class BattleStartTests : System.IDisposable
     {
         // A battle a test opens ends with it.
         public void Dispose()
