@@ -113,7 +113,7 @@ public partial class EqpInWare : MonoBehaviour
                 ei.Init(equipConfig, level, quality);
             }
 
-            ((SingleGameObject<InformData>.Instance)).Set(transform as RectTransform, temp.transform as RectTransform);
+            SingleGameObject<InformData>.Instance.Set(transform as RectTransform, temp.transform as RectTransform);
             Effect();
         }
     }

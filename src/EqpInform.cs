@@ -139,7 +139,7 @@ public class EqpInform : MonoBehaviour
             // Everywhere else the single-argument overload is used.
             if (GameStateManager.activeScene == "home" && SingleGameObject<HomeManager>.Instance.page == 2)
             {
-                sf = SuitProcessor.GetSuitInfrom(equip, ((SingleGameObject<Home_HeroInfrom>.Instance)).dataHero);
+                sf = SuitProcessor.GetSuitInfrom(equip, SingleGameObject<Home_HeroInfrom>.Instance.dataHero);
             }
             else
             {

@@ -33,7 +33,7 @@ public class HeroBar : SingleGameObject<HeroBar>
 
         // Percent of current to max health; the same true flag is passed on both reads so the bar
         // matches the max shown in the label.
-        float hpPercent = (float)hero.GetProperty(GameProperty.nhp, true) / (float)hero.GetProperty(GameProperty.hp, true);
+        float hpPercent = hero.GetProperty(GameProperty.nhp, true) / hero.GetProperty(GameProperty.hp, true);
         hp.SetPercent(hpPercent);
         hpText.text = string.Format("{0}/{1}", (int)hero.GetProperty(GameProperty.nhp), (int)hero.GetProperty(GameProperty.hp, true));
 
@@ -42,7 +42,7 @@ public class HeroBar : SingleGameObject<HeroBar>
         mp.gameObject.SetActive(hero.GetProperty(GameProperty.mp, true) > 0);
         if (hero.GetProperty(GameProperty.mp, true) > 0)
         {
-            float mpPercent = (float)hero.GetProperty(GameProperty.nmp, true) / (float)hero.GetProperty(GameProperty.mp, true);
+            float mpPercent = hero.GetProperty(GameProperty.nmp, true) / hero.GetProperty(GameProperty.mp, true);
             mp.SetPercent(mpPercent);
             mpText.text = string.Format("{0}/{1}", (int)hero.GetProperty(GameProperty.nmp), (int)hero.GetProperty(GameProperty.mp, true));
         }
@@ -51,7 +51,7 @@ public class HeroBar : SingleGameObject<HeroBar>
         ap.gameObject.SetActive(hero.GetProperty(GameProperty.ap, true) > 0);
         if (hero.GetProperty(GameProperty.ap, true) > 0)
         {
-            float apPercent = (float)hero.GetProperty(GameProperty.nap, true) / (float)hero.GetProperty(GameProperty.ap, true);
+            float apPercent = hero.GetProperty(GameProperty.nap, true) / hero.GetProperty(GameProperty.ap, true);
             ap.SetPercent(apPercent);
             apText.text = string.Format("{0}/{1}", (int)hero.GetProperty(GameProperty.nap, true), (int)hero.GetProperty(GameProperty.ap, true));
         }

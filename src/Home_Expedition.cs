@@ -284,7 +284,7 @@ public class Home_Expedition : SingleGameObject<Home_Expedition>
         int heroCount = heroGoFramePos.childCount;
         for (int i = 0; i < heroCount; i++)
         {
-            HeroData data = ((Home_PerHero)heroGoFramePos.GetChild(i).GetComponent(typeof(Home_PerHero))).heroData;
+            HeroData data = heroGoFramePos.GetChild(i).GetComponent<Home_PerHero>().heroData;
             heroDatas.Add(data);
             data.actProperty[GameProperty.nenergy] -= taskConfig.energy_cost;
             data.PrepareExpediton();
@@ -323,7 +323,7 @@ public class Home_Expedition : SingleGameObject<Home_Expedition>
         int heroCount = heroGoFramePos.childCount;
         for (int i = 0; i < heroCount; i++)
         {
-            HeroData data = ((Home_PerHero)heroGoFramePos.GetChild(i).GetComponent(typeof(Home_PerHero))).heroData;
+            HeroData data = heroGoFramePos.GetChild(i).GetComponent<Home_PerHero>().heroData;
             heroDatas.Add(data);
             data.actProperty[GameProperty.nenergy] -= taskConfig.energy_cost;
             data.PrepareExpediton();
