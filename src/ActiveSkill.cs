@@ -772,7 +772,7 @@ public class ActiveSkill : IActiveSkill
                 {
                     RPN rpn = new RPN(config.arg_rpn.ToArray(i, 0));
                     rpn.BandPrefix("skill", property);
-                    d.damage = rpn.Excute(user, target) * mul; ;
+                    d.damage = rpn.Excute(user, target) * mul;
                     d.type = config.arg_damage_type[i];
                 }
                 else if (config.skill_effect[i] == SkillEffect.HolyLight)

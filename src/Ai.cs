@@ -410,10 +410,8 @@ public class Ai
     void CountMaxRange(out int maxStep, out int maxCarry)
     {
 
-        float step;
         maxCarry = 0;
-        step = blowCharacter.GetProperty(GameProperty.nmove);
-        maxStep = (int) step;
+        maxStep = (int)blowCharacter.GetProperty(GameProperty.nmove);
 
 
         var canReach = 0;

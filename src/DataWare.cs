@@ -164,11 +164,10 @@ public static class DataWare
     public static int GetAppoinValue()
     {
         string sl = Home_Task_Manager.useBroad.config.star_level.ToString();
-        int appoin_value =ParameterConfig.Data.appoin_value[0] * ClearanceCount(sl,0)
+        return ParameterConfig.Data.appoin_value[0] * ClearanceCount(sl,0)
         + ParameterConfig.Data.appoin_value[1] * ClearanceCount(sl, 1)
         + ParameterConfig.Data.appoin_value[2] * ClearanceCount(sl, 2)
         + ParameterConfig.Data.appoin_value[3] * ClearanceCount(sl, 3);
-        return appoin_value;
     }
 
     public static int ClearanceCount(string starLevel, int diff)

@@ -97,19 +97,16 @@ public class EffectCreator
             FlyBase fb = fly.GetComponent<FlyBase>();
             if (fb.flyType == FlyType.Bullet)
             {
-                DoSomeThing func = CreateBullet;
-                yield return FireStep(func, order, fly);
+                yield return FireStep(CreateBullet, order, fly);
             }
             else
             {
-                DoSomeThing func = CreateLaser;
-                yield return FireStep(func, order, fly);
+                yield return FireStep(CreateLaser, order, fly);
             }
         }
         else
         {
-            DoSomeThing func = Explode;
-            yield return FireStep(func, order, null);
+            yield return FireStep(Explode, order, null);
         }
 
         firing = false;

@@ -56,7 +56,7 @@ public class HeroMenu : SingleGameObject<HeroMenu>
     {
         yield return SuperTimer.WaitFrame(3);
         var menuRect = txtItemAddPos.GetComponent<RectTransform>();
-        Vector2 targetPostion = Camera.main.WorldToScreenPoint(pos.position); ;
+        Vector2 targetPostion = Camera.main.WorldToScreenPoint(pos.position);
 
         // Pushes the menu sideways by half its width plus a margin, and up by its height in
         // quadrants 3 and 4, so it sits beside the hero rather than over it.

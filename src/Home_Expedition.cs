@@ -135,7 +135,7 @@ public class Home_Expedition : SingleGameObject<Home_Expedition>
     void OnEnable()
     {
         successRate.enabled = true;
-        successRate.text = successRate.text = string.Format("{0} {1}", LanguageConfig.GetContent("text_success"), 0 + "%");
+        successRate.text = string.Format("{0} {1}", LanguageConfig.GetContent("text_success"), 0 + "%");
     }
 
     void OnDisable()
@@ -163,7 +163,7 @@ public class Home_Expedition : SingleGameObject<Home_Expedition>
         {
             expeditionButton.ButtonState = SupperButtonState.Failure;
             appointedButton.ButtonState = SupperButtonState.Failure;
-            successRate.text = successRate.text = string.Format("{0} {1}", LanguageConfig.GetContent("text_success"), 0 + "%");
+            successRate.text = string.Format("{0} {1}", LanguageConfig.GetContent("text_success"), 0 + "%");
             return;
         }
         else

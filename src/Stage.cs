@@ -39,8 +39,7 @@ public class Stage : SingleGameObject<Stage>
         {
             MapGrid grid1 = node1.GetComponent<MapGrid>();
             MapGrid grid2 = node2.GetComponent<MapGrid>();
-            int dia = MapGrid.Distance(grid1, grid2);
-            return dia;
+            return MapGrid.Distance(grid1, grid2);
         };
 
         // Size of one grid in world units, taken from the reference sprite times its scale.

@@ -109,8 +109,7 @@ public class UnitSearch {
         // Each grid and the object on it are tested separately, so both can be returned.
         var res = initiating.BlowGrid.GetDistance(carry);
         foreach (MapGrid grid in res) {
-            ISearch sc = grid;
-            var r1 = TestAndAdd(sc);
+            var r1 = TestAndAdd(grid);
             if (r1 != null)
                 searchList.Add(r1);
 
