@@ -164,11 +164,11 @@ public class ActiveSkill : IActiveSkill
         {
             if (config.target_select == SkillTargetSelect.Help)
             {
-                return 1;
+                return ActiveSkillTargetType.Self;
             }
             if (config.target_select == SkillTargetSelect.Enemy)
             {
-                return 2;
+                return ActiveSkillTargetType.Selected;
             }
             if (config.target_select == SkillTargetSelect.Grid)
             {
@@ -381,7 +381,7 @@ public class ActiveSkill : IActiveSkill
         }
         else if (config.target_select == SkillTargetSelect.Enemy || config.target_select == SkillTargetSelect.Help)
         {
-            search.unitType = 2;
+            search.unitType = UnitType.All;
             search.canSee = 1;
             search.checkFunc = (ISearch search1) =>
             {
@@ -407,7 +407,7 @@ public class ActiveSkill : IActiveSkill
         }
         else if (config.target_select == SkillTargetSelect.HelpAndUndead)
         {
-            search.unitType = 2;
+            search.unitType = UnitType.All;
             search.canSee = 1;
             search.checkFunc = (ISearch search1) =>
             {
@@ -560,14 +560,14 @@ public class ActiveSkill : IActiveSkill
             {
                 MapGrid blow;
                 // A blocked target grid, such as one holding a unit, makes Transfer land on a
-                // random unblocked, non-zero-mode neighbor at distance 1. If no such neighbor
+                // random unblocked, shown neighbor at distance 1. If no such neighbor
                 // exists, the later effects in the list are skipped.
                 if (targets[0].BlowGrid.node.blockLevelFun.Invoke() != 0)
                 {
                     var arounds = targets[0].BlowGrid.GetDistance(1, 1);
                     for (var j = 0; j < arounds.Count; j++)
                     {
-                        if (arounds[j].Mode == 0
+                        if (arounds[j].Mode == Grid_Mode.Hide
                             || arounds[j].node.blockLevelFun.Invoke() != 0)
                         {
                             arounds.RemoveAt(j--);
@@ -899,7 +899,7 @@ public class ActiveSkill : IActiveSkill
                 {
                     // The target is queued in RoundManager and its action value is set to 100.
                     SingleObject<RoundManager>.Instance.Queue(target);
-                    target.Recorder.Act_value = 100;
+                    target.Recorder.Act_value = RoundManager.RounderCount;
                 }
             }
             //视野
@@ -1214,7 +1214,7 @@ public class PassiveSkill
             var search = new UnitSearch(source);
             search.carry = new int[2] { 0, Carry };
             search.canSee = 1;
-            search.unitType = 2;
+            search.unitType = UnitType.All;
             search.checkFunc = (search1) =>
             {
                 var ch = search1 as ICharacter;

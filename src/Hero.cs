@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using static JReference;
 
 public class Hero : Onto, ICharacter, ISuperTouchRecever, IRounder, ISearch
 {
@@ -701,19 +702,18 @@ public class Hero : Onto, ICharacter, ISuperTouchRecever, IRounder, ISearch
     public void OnMelle(ISearch tar)
     {
         byte dir;
-        // Only the four directions 1, 3, 5 and 7 map to melee animations 1 to 4; any other
-        // direction plays nothing.
-        if (MapGrid.NearDirection(BlowGrid, tar.BlowGrid) == 1) {
-            dir = 1;
+        // Only the four sides map to melee animations; any other direction plays nothing.
+        if (MapGrid.NearDirection(BlowGrid, tar.BlowGrid) == Direction.up) {
+            dir = (byte)VectorDirection.上;
         }
-        else if (MapGrid.NearDirection(BlowGrid, tar.BlowGrid) == 3) {
-            dir = 2;
+        else if (MapGrid.NearDirection(BlowGrid, tar.BlowGrid) == Direction.left) {
+            dir = (byte)VectorDirection.左;
         }
-        else if (MapGrid.NearDirection(BlowGrid, tar.BlowGrid) == 5) {
-            dir = 3;
+        else if (MapGrid.NearDirection(BlowGrid, tar.BlowGrid) == Direction.under) {
+            dir = (byte)VectorDirection.下;
         }
-        else if (MapGrid.NearDirection(BlowGrid, tar.BlowGrid) == 7) {
-            dir = 4;
+        else if (MapGrid.NearDirection(BlowGrid, tar.BlowGrid) == Direction.right) {
+            dir = (byte)VectorDirection.右;
         }
         else {
             return;

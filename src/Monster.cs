@@ -435,19 +435,18 @@ public class Monster : Onto, ICharacter, ISuperTouchRecever, IRounder, ISearch {
         // Only orthogonally adjacent targets get the melee effect. Any other position returns
         // silently.
         byte seat;
-        // Seats as MelleEffect takes them: 上1 左2 下3 右4.
         if (MapGrid.NearDirection(this.BlowGrid, tar.BlowGrid) == Direction.left)
         {
-            seat = 2;
+            seat = (byte)VectorDirection.左;
         } else if (MapGrid.NearDirection(this.BlowGrid, tar.BlowGrid) == Direction.right)
         {
-            seat = 4;
+            seat = (byte)VectorDirection.右;
         } else if (MapGrid.NearDirection(this.BlowGrid, tar.BlowGrid) == Direction.under)
         {
-            seat = 3;
+            seat = (byte)VectorDirection.下;
         } else if(MapGrid.NearDirection(this.BlowGrid, tar.BlowGrid) == Direction.up)
         {
-            seat = 1;
+            seat = (byte)VectorDirection.上;
         } else
         {
             return;

@@ -26,7 +26,7 @@ public class RoundCounter : SingleObject<RoundCounter>, IRounder {
                         // This drops the accumulated value by 100 on each deactivation, after
                         // Active=false has already subtracted act_value; together they cost a full
                         // cycle, and the round count advances once per pass.
-                        rr.Add_Act_Value(-100);
+                        rr.Add_Act_Value(-RoundManager.RounderCount);
                         counter++;
                         MessengerCenter<int>.Post(MSG_RoundCounter.RoundPass,counter);
                     }

@@ -37,7 +37,7 @@ public class RoundRecorder {
             if (value) {
                 // Activation fills the action value; deactivation drains it, halving it if the
                 // character has not acted.
-                Act_value = 100;
+                Act_value = RoundManager.RounderCount;
             } else {
                 //未行动的时候扣一半，已经行动了的全扣
                 if (cha != null && !cha.Acted)
@@ -65,8 +65,8 @@ public class RoundRecorder {
             // Direct sets clamp to 0..100.
             if (value < 0)
                 value = 0;
-            else if (value > 100)
-                value = 100;
+            else if (value > RoundManager.RounderCount)
+                value = RoundManager.RounderCount;
             act_value = value;
         }
     }
@@ -106,8 +106,8 @@ public class RoundRecorder {
         act_value += add;
         if (act_value < 0)
             act_value = 0;
-        else if (act_value > 100)
-            act_value = 100;
+        else if (act_value > RoundManager.RounderCount)
+            act_value = RoundManager.RounderCount;
     }
 
 

@@ -204,11 +204,11 @@ public class SummonSkill : IActiveSkill
         {
             if (config.target_select == SummonTargetSelect.Help)
             {
-                return 1;
+                return ActiveSkillTargetType.Self;
             }
             if (config.target_select == SummonTargetSelect.Enemy)
             {
-                return 2;
+                return ActiveSkillTargetType.Selected;
             }
             return 3;
         }

@@ -79,7 +79,7 @@ public class UnitSearch {
                 return null;
             }
         }
-        else if (unitType == 2) {
+        else if (unitType == UnitType.All) {
             if (!(search is ICharacter)) {
                 return null;
             }
