@@ -252,9 +252,9 @@ public class CarryMasker : MonoBehaviour
         Vector2 pos2 = referObj.position;
         float dis = Vector2.Distance(pos1, pos2);
 
-        float dis_2 = dis - disArg.x;
+        float beyondMin = dis - disArg.x;
         // Alpha goes from 1 at minDis to 0 at maxDis from the reference object.
-        float alphaDis = Mathf.Lerp(1, 0, dis_2 / (disArg.y - disArg.x));
+        float alphaDis = Mathf.Lerp(1, 0, beyondMin / (disArg.y - disArg.x));
         return alphaDis;
     }
 

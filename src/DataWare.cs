@@ -18,7 +18,7 @@ public static class DataWare
     public static readonly List<HeroData> heroDatas = new List<HeroData>();
     public static readonly List<Item> items = new List<Item>();
     public static readonly List<Broad> broads = new List<Broad>();
-    static int sl;
+    static int starLevel;
     public static readonly List<Equip> eqps = new List<Equip>();
     public static Dictionary<PharmacyConfig, int> PharmacyDic = new Dictionary<PharmacyConfig, int>();
     public static bool empty;
@@ -63,7 +63,7 @@ public static class DataWare
                 broads.Add(b);
             }
         }
-        sl = broads[broads.Count - 1].config.star_level;
+        starLevel = broads[broads.Count - 1].config.star_level;
     }
 
     public static int Money
@@ -259,7 +259,7 @@ public static class DataWare
         broads.Add(broad);
         SaveData.broadKeys.Add(broad.saver.SaveKey);
         Save();
-        sl = broad.config.star_level;
+        starLevel = broad.config.star_level;
     }
     /// <summary>
     /// 互动颗粒度等级  称号id
@@ -268,7 +268,7 @@ public static class DataWare
     {
         get
         {
-            return sl;
+            return starLevel;
         }
     }
 

@@ -144,8 +144,8 @@ public class EffectCreator
         {
             bullet.AddComponent<ClickLimit>();
         }
-        BulletBase bullet2 = bullet.GetComponent<BulletBase>();
-        bullet2.Init(Hit, blowSkill, target, damage);
+        BulletBase bulletBase = bullet.GetComponent<BulletBase>();
+        bulletBase.Init(Hit, blowSkill, target, damage);
     }
 
     /// <summary>

@@ -49,7 +49,7 @@ public static class GameStateManager
         SuperTimer.OnError += ErrorTip;
 
         //登录时间
-        yield return TimeProo();
+        yield return LoadWorldTime();
         if (_once)
         {
             _once = false;
@@ -282,13 +282,13 @@ public static class GameStateManager
     public static void TimeSync(bool forceQuit = false)
     {
         SuperTimer.CoroutineStop("home", CoroutineStopMode.Normal);
-        SuperTimer.CoroutineStart(TimeProo(forceQuit), "home");
+        SuperTimer.CoroutineStart(LoadWorldTime(forceQuit), "home");
     }
 
     /// <summary>
     /// 加载时间（强行登录）
     /// </summary>
-    static IEnumerator TimeProo(bool forceQuit = false)
+    static IEnumerator LoadWorldTime(bool forceQuit = false)
     {
         bool success = false;
         //获取时间

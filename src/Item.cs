@@ -37,22 +37,22 @@ public class Item
         // equal to maximum) is always rolled at its best, so it counts as 1.
         get
         {
-            List<double> list1 = new List<double>();
-            List<double> list2 = new List<double>();
+            List<double> toMax = new List<double>();
+            List<double> fromMin = new List<double>();
             for ( int i = 0; i < config.arg_int_between.Count(saver.randomIndex); i++ )
             {
-                list1.Add(config.arg_int_between[saver.randomIndex, i, 1] - saver.properyDic[config.arg_property[saver.randomIndex, i].ToString()]);
-                list2.Add(saver.properyDic[config.arg_property[saver.randomIndex, i].ToString()] - config.arg_int_between[saver.randomIndex, i, 0]);
+                toMax.Add(config.arg_int_between[saver.randomIndex, i, 1] - saver.properyDic[config.arg_property[saver.randomIndex, i].ToString()]);
+                fromMin.Add(saver.properyDic[config.arg_property[saver.randomIndex, i].ToString()] - config.arg_int_between[saver.randomIndex, i, 0]);
             }
-            float temp = 0;
-            for ( int i = 0; i < list1.Count; i++ )
+            float total = 0;
+            for ( int i = 0; i < toMax.Count; i++ )
             {
-                float add = (float)(list1[i] + list2[i]);
-                temp += add == 0 ? 1 : (float)list2[i] / add;
+                float range = (float)(toMax[i] + fromMin[i]);
+                total += range == 0 ? 1 : (float)fromMin[i] / range;
             }
 
             // With no rolled stats the count is zero and the result is not a number.
-            return temp / list1.Count;
+            return total / toMax.Count;
         }
     }
 
@@ -111,18 +111,18 @@ public class Item
             //随机数值
             saver.randomIndex = UnityEngine.Random.Range(0, config.arg_property.Count());
 
-            List<int> L = new List<int>();
+            List<int> rolls = new List<int>();
             for ( int i = 0; i < config.arg_int_between.Count(saver.randomIndex); i++ )
             {
                 //取随机数值
                 int random = best ? config.arg_int_between[saver.randomIndex, i, 1] : UnityEngine.Random.Range(config.arg_int_between[saver.randomIndex, i, 0], config.arg_int_between[saver.randomIndex, i, 1] + 1);
-                L.Add(random);
+                rolls.Add(random);
             }
 
             for ( int i = 0; i < config.arg_property.Count(saver.randomIndex); i++ )
             {
                 //计算进装备的属性
-                property[config.arg_property[saver.randomIndex, i]] = L[i];
+                property[config.arg_property[saver.randomIndex, i]] = rolls[i];
                 // The save dictionary is taken from property after each stat is written.
                 saver.properyDic = property.DicDouble;
             }

@@ -301,7 +301,7 @@ public class RoomContainer
         // by 0.1 per row in z.
         grids = new MapGrid[config.size[0], config.size[1]];
         List<MapGrid> empty = new List<MapGrid>();
-        float siColor = 0;
+        float rowZ = 0;
         for (int i = 0; i < grids.GetLength(0); i++)
         {
             for (int j = 0; j < grids.GetLength(1); j++)
@@ -310,7 +310,7 @@ public class RoomContainer
                 gridsGo.transform.SetParent(RoomGameObject.transform);
                 Vector3 pos = new Vector3((SingleGameObject<Stage>.Instance.standardWidth * j) + (SingleGameObject<Stage>.Instance.standardWidth / 2),
                     (SingleGameObject<Stage>.Instance.standardHeight * i) + (SingleGameObject<Stage>.Instance.standardHeight / 2),
-                    siColor
+                    rowZ
                     );
                 gridsGo.transform.localPosition = pos;
                 gridsGo.name = string.Format("Grid:[{0},{1}]", i, j);
@@ -334,7 +334,7 @@ public class RoomContainer
                 }
                 empty.Add(grids[i, j]);
             }
-            siColor += 0.1f;
+            rowZ += 0.1f;
         }
 
         //指定英雄位置(第一行中间)
@@ -385,7 +385,7 @@ public class RoomContainer
             }
         }
 
-        for (int i = UnityEngine.Random.Range(config.block_count[0], config.block_count[1] + 1),value = 0; value < i; value++)
+        for (int count = UnityEngine.Random.Range(config.block_count[0], config.block_count[1] + 1), i = 0; i < count; i++)
         {
             if (empty.Count <= 0)
             {

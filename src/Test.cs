@@ -10,7 +10,7 @@ public class Test : MonoBehaviour
 
     string keyVersion;
     static BmobUnity Bmob;
-    public T1 t1;
+    public EnableLogger t1;
 
     void Awake()
     {
@@ -21,10 +21,10 @@ public class Test : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        SuperTimer.CoroutineStart(ttt(), this);
+        SuperTimer.CoroutineStart(PrintNetTime(), this);
     }
 
-    IEnumerator ttt()
+    IEnumerator PrintNetTime()
     {
         NetTime.StartGetTime();
         // Waits until NetTime reports a non-zero IsDone, then prints the fetched time.

@@ -113,9 +113,9 @@ public class UnitSearch {
             if (r1 != null)
                 searchList.Add(r1);
 
-            var src2 = grid.onto as ISearch;
-            if (src2 != null) {
-                var r2 = TestAndAdd(src2);
+            var unit = grid.onto as ISearch;
+            if (unit != null) {
+                var r2 = TestAndAdd(unit);
                 if (r2 != null)
                     searchList.Add(r2);
             }

@@ -2,7 +2,7 @@ using UnityEngine;
 
 
 
-public class T1 : MonoBehaviour
+public class EnableLogger : MonoBehaviour
 {
 
 
