@@ -298,9 +298,9 @@ public class Home_HeroInfrom : SingleGameObject<Home_HeroInfrom>
                 var skills = FindAllLevelSkill(passiveSkill);
                 PassiveSkillConfig find = null;
                 {
-                    foreach (var paaiveSkillConfig in data.passiveSkills)
+                    foreach (var passiveSkillConfig in data.passiveSkills)
                     {
-                        find = skills.Find((config => config == paaiveSkillConfig));
+                        find = skills.Find((config => config == passiveSkillConfig));
                         if (find != null) break;
                     }
                 }

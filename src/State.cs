@@ -581,11 +581,11 @@ public class State
   }
 
   int immPass;
-  public void OnPass(int setp)
+  public void OnPass(int step)
   {
     if (!Active) return;
     // A step of zero counts as standing still; any move resets the count.
-    if (setp == 0)
+    if (step == 0)
       immPass++;
     else
       immPass = 0;

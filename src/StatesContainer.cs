@@ -10,14 +10,14 @@ using System.Linq;
 /// </summary>
 public class StatesContainer : IEnumerable<State>
 {
-  ICharacter souce;
+  ICharacter owner;
   Dictionary<StateConfig, List<State>> stateDic = new Dictionary<StateConfig, List<State>>();
 
   public List<string> banEffect = new List<string>();
 
-  public StatesContainer(ICharacter souce)
+  public StatesContainer(ICharacter owner)
   {
-    this.souce = souce;
+    this.owner = owner;
   }
 
   List<State> States
@@ -38,7 +38,7 @@ public class StatesContainer : IEnumerable<State>
 
   public void AddState(State state)
   {
-    if (souce.Dead) return;
+    if (owner.Dead) return;
     state.container = this;
     List<State> stateList;
     if (stateDic.ContainsKey(state.config))
@@ -52,7 +52,7 @@ public class StatesContainer : IEnumerable<State>
       if (state.config.mark != null)
       {
         GameObject obj = SuperResource.GetInstance(state.config.mark);
-        souce.Bubble.Add(obj);
+        owner.Bubble.Add(obj);
       }
     }
 
@@ -72,14 +72,14 @@ public class StatesContainer : IEnumerable<State>
         stateDic.Remove(state.config);
         if (state.config.mark != null)
         {
-          souce.Bubble.Remove(state.config.mark);
+          owner.Bubble.Remove(state.config.mark);
         }
       }
       state.Active = false;
       // After a removal, entries that move up into the limit become active.
       for (int i = 0; i < stateList.Count; i++)
       {
-        stateList[i].Active = i < state.config.overlying ? true : false;
+        stateList[i].Active = i < state.config.overlying;
       }
     };
     // 去除掉已经叠满的状态，使其不再生效
@@ -91,7 +91,7 @@ public class StatesContainer : IEnumerable<State>
     }
     for (int i = 0; i < stateList.Count; i++)
     {
-      stateList[i].Active = i < state.config.overlying ? true : false;
+      stateList[i].Active = i < state.config.overlying;
     }
   }
 
@@ -99,7 +99,7 @@ public class StatesContainer : IEnumerable<State>
   public List<State> Disperse(bool def, int count = 1)
   {
     List<State> res = new List<State>();
-    if (souce.Dead) return res;
+    if (owner.Dead) return res;
     // def true removes harmful states, false removes helpful ones; permanent states are never
     // dispersed.
     List<State> list = States.Where(state => state.config.beneficial != def && !state.Permanet).ToList();

@@ -70,26 +70,26 @@ public class Warehouse : SingleGameObject<Warehouse>
 
     void ItemPage()
     {
-        List<GameObject> Lists = new List<GameObject>();
+        List<GameObject> slots = new List<GameObject>();
         itemGridPos.ClearChild();
         // Slots always number the max count, even when fewer are held.
         for (int i = 0; i < DataWare.ItemMaxCount; i++)
         {
             GameObject go = SuperResource.GetInstance(emptyItem);
             itemGridPos.SetParentAndZero(go.transform);
-            Lists.Add(go);
+            slots.Add(go);
         }
 
         for (int i = 0; i < DataWare.items.Count; i++)
         {
             // Items beyond the slot count are not shown.
-            if (i >= Lists.Count)
+            if (i >= slots.Count)
             {
                 return;
             }
 
             GameObject itemInWareObj = SuperResource.GetInstance("ItemInWare");
-            SuperTool.SetParentAndZero(Lists[i].transform, itemInWareObj.transform);
+            SuperTool.SetParentAndZero(slots[i].transform, itemInWareObj.transform);
             ItemInWare itemIWare = itemInWareObj.GetComponent<ItemInWare>();
             itemIWare.Init(DataWare.items[i]);
         }
@@ -111,18 +111,18 @@ public class Warehouse : SingleGameObject<Warehouse>
 
     void EqpPage()
     {
-        List<GameObject> Lists = new List<GameObject>();
+        List<GameObject> slots = new List<GameObject>();
         eqpGridPos.ClearChild();
         for (int i = 0; i < DataWare.EqpMaxCount; i++)
         {
             GameObject go = SuperResource.GetInstance(emptyItem);
             eqpGridPos.SetParentAndZero(go.transform);
-            Lists.Add(go);
+            slots.Add(go);
         }
 
         for (int i = 0; i < DataWare.eqps.Count; i++)
         {
-            if (i >= Lists.Count)
+            if (i >= slots.Count)
             {
                 return;
             }
@@ -131,7 +131,7 @@ public class Warehouse : SingleGameObject<Warehouse>
             RectTransform rt = eqpInWareObj.GetComponent<RectTransform>();
             // Centred pivot so the equipment sits in the middle of its slot.
             rt.pivot = new Vector2(0.5f, 0.5f);
-            SuperTool.SetParentAndZero(Lists[i].transform, eqpInWareObj.transform);
+            SuperTool.SetParentAndZero(slots[i].transform, eqpInWareObj.transform);
             EqpInWare eqpIWare = eqpInWareObj.GetComponent<EqpInWare>();
             eqpIWare.Init(DataWare.eqps[i]);
 
@@ -140,10 +140,10 @@ public class Warehouse : SingleGameObject<Warehouse>
 
     public void OnDrop(SuperDrag drag)
     {
-        ItemInWare iTem = drag.GetComponent<ItemInWare>();
-        if (iTem != null)
+        ItemInWare item = drag.GetComponent<ItemInWare>();
+        if (item != null)
         {
-            Destroy(iTem.gameObject);
+            Destroy(item.gameObject);
         }
     }
 }
