@@ -695,7 +695,7 @@ public class Ai
         target = GetFirstUnit(target, out skill);
         if (target == null)
         {
-            Log($"-----------------↓↓↓↓↓↓↓-----------------\n没有目标\n-----------------↑↑↑↑↑↑↑-----------------");
+            Log("-----------------↓↓↓↓↓↓↓-----------------\n没有目标\n-----------------↑↑↑↑↑↑↑-----------------");
             backList.Add(PassBeahavor());
             return backList;
 
@@ -731,33 +731,33 @@ public class Ai
         int disToTarget = MapGrid.Distance(blowCharacter.BlowGrid, target.target.BlowGrid);
         if (disToTarget <= skill.Carry[1] && disToTarget >= skill.Carry[0])
         {
-            Log($"<color=grey>目标在技能范围内</color>");
+            Log("<color=grey>目标在技能范围内</color>");
             if (blowCharacter.GetProperty(GameProperty.nap) >= skill.ActionCost)
             {
-                Log($"<color=grey>并且AP足够</color>");
+                Log("<color=grey>并且AP足够</color>");
                 backList.Add(SkillBeahavor(skill));
                 //这一回合先打一下再说
                 return backList;
             }
-            Log($"<color=grey>但是AP不足</color>");
+            Log("<color=grey>但是AP不足</color>");
             //如果AP不足就走吧
             if (config.melle)
             {
-                Log($"近战倾向，向目标靠近");
+                Log("近战倾向，向目标靠近");
                 backList.AddRange(RunBeahavor());
                 return backList;
             }
-            Log($"远程倾向，原地等待");
+            Log("远程倾向，原地等待");
             backList.Add(PassBeahavor());
             return backList;
 
         }
         if (disToTarget > skill.Carry[1])
         {
-            Log($"<color=grey>目标在技能最大范围外</color>");
+            Log("<color=grey>目标在技能最大范围外</color>");
             if (path.Count <= 0)
             {
-                Log($"<color=grey>也找不到抵达路径</color>");
+                Log("<color=grey>也找不到抵达路径</color>");
                 backList.Add(PassBeahavor());
                 return backList;
             }
@@ -777,23 +777,23 @@ public class Ai
                 Log($"<color=grey>目测要走{canCarryIndex}步达到射程内</color>");
                 if (canCarryIndex > blowCharacter.GetProperty(GameProperty.nmove))
                 {
-                    Log($"<color=grey>走不拢，尽量接近</color>");
+                    Log("<color=grey>走不拢，尽量接近</color>");
                     backList.AddRange(RunBeahavor());
                     return backList;
                 }
-                Log($"<color=grey>走过去攻击！</color>");
+                Log("<color=grey>走过去攻击！</color>");
                 backList.AddRange(RunBeahavor(canCarryIndex));
                 backList.Add(SkillBeahavor(skill));
                 freshPath = true;
                 return backList;
             }
-            Log($"<color=grey>目测无法抵达，还是走吧</color>");
+            Log("<color=grey>目测无法抵达，还是走吧</color>");
             backList.AddRange(RunBeahavor());
             return backList;
         }
         if (disToTarget < skill.Carry[0])
         {
-            Log($"<color=red>目标在技能最小范围内</color>");
+            Log("<color=red>目标在技能最小范围内</color>");
             backList.Add(PassBeahavor());
             return backList;
         }
@@ -910,7 +910,7 @@ public class Ai
     {
         if (blowCharacter.Acted)
         {
-            Log($"<color=maroon>技能计划</color>：已经攻击过，pass");
+            Log("<color=maroon>技能计划</color>：已经攻击过，pass");
             return PassBeahavor();
         }
         Log($"<color=maroon>技能计划</color>：对<{target.target}>释放<{skill}>");
@@ -920,7 +920,7 @@ public class Ai
 
     AiBehavior PassBeahavor()
     {
-        Log($"<color=lightblue>=================回合结束=================</color>");
+        Log("<color=lightblue>=================回合结束=================</color>");
         var back = new AiBehavior {aiBehaviorType = AiBehaviorType.Pass};
         // Log text is captured only in test-control mode. On Pass, the current turn's log becomes
         // what GetLog returns.

@@ -38,7 +38,7 @@ public class ItemGoWithInfrom : MonoBehaviour
 
         // The gray suffix is shown only when isEqp is set; otherwise the tags wrap an empty
         // string.
-        nameTxt.text = $"{item.config.name}{"<size=20><color=#8E8E8EFF>"}{(isEqp?LanguageConfig.GetContent("text_eqping"):string.Empty)}{"</color></size>"}";
+        nameTxt.text = $"{item.config.name}<size=20><color=#8E8E8EFF>{(isEqp?LanguageConfig.GetContent("text_eqping"):string.Empty)}</color></size>";
 
         SuperTool.SetParentAndZero(icon, go.transform);
 
@@ -55,8 +55,8 @@ public class ItemGoWithInfrom : MonoBehaviour
             int max = item.config.arg_int_between[item.saver.randomIndex,index,1];
             index++;
             sb.Append(each.Value);
-            sb.Append($"{"<size=17><color=#A1A1A1FF> "}({min}~{max}){"</color></size>"}");
-            sb.Append($"\n");
+            sb.Append($"<size=17><color=#A1A1A1FF> ({min}~{max})</color></size>");
+            sb.Append("\n");
         }
         string result = sb.ToString();
         // Removes the trailing newline; an item with no stats leaves the text empty.
