@@ -97,8 +97,8 @@ public class CharacterInform : SingleGameObject<CharacterInform>
     {
         Open = false;
         // Child count is read once, since Destroy is deferred until the end of the frame.
-        int roundStateCount = stateFramePos.childCount;
-        for (int i = 0; i < roundStateCount; i++)
+        int stateCount = stateFramePos.childCount;
+        for (int i = 0; i < stateCount; i++)
         {
             Destroy(stateFramePos.GetChild(i).gameObject);
         }

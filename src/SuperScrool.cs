@@ -15,7 +15,7 @@ public class SuperScrool : MonoBehaviour,IDragHandler, IBeginDragHandler, IEndDr
     /// <summary>
     /// Only meaningful after SetParent has run; it starts false, which reads as vertical.
     /// </summary>
-    bool horiOrVertical;// true==horizontal false==vertical
+    bool isHorizontal;
 
 
     private void Awake()
@@ -35,11 +35,11 @@ public class SuperScrool : MonoBehaviour,IDragHandler, IBeginDragHandler, IEndDr
         // direction.
         if (thisScrollRect.horizontal && !thisScrollRect.vertical)
         {
-            horiOrVertical = true;
+            isHorizontal = true;
         }
         else if (!thisScrollRect.horizontal && thisScrollRect.vertical)
         {
-            horiOrVertical = false;
+            isHorizontal = false;
         }
         else
         {
@@ -48,8 +48,8 @@ public class SuperScrool : MonoBehaviour,IDragHandler, IBeginDragHandler, IEndDr
 
         // The parent is locked to the other axis and disabled until a drag decides which one
         // moves.
-        parentScrollRect.horizontal = !horiOrVertical;
-        parentScrollRect.vertical = horiOrVertical;
+        parentScrollRect.horizontal = !isHorizontal;
+        parentScrollRect.vertical = isHorizontal;
         parentScrollRect.enabled = false;
     }
 
@@ -74,12 +74,12 @@ public class SuperScrool : MonoBehaviour,IDragHandler, IBeginDragHandler, IEndDr
         {
             // A drag along this list's own axis scrolls it; otherwise the parent takes over. A
             // perfect diagonal, x == y, matches the first branch, so the child wins.
-            if ((x >= y && horiOrVertical) || (x <= y && !horiOrVertical))
+            if ((x >= y && isHorizontal) || (x <= y && !isHorizontal))
             {
                 thisScrollRect.enabled = true;
                 parentScrollRect.enabled = false;
             }
-            else if ((x >= y && !horiOrVertical) || (x <= y && horiOrVertical))
+            else if ((x >= y && !isHorizontal) || (x <= y && isHorizontal))
             {
                 thisScrollRect.enabled = false;
                 parentScrollRect.enabled = true;

@@ -89,12 +89,12 @@ namespace Assets.Scripts.SuperUI
 
             // Built in receiver order, up to and including the first occluding hit. It is still
             // sent when empty.
-            List<SuperDragReceiver> drag = new List<SuperDragReceiver>();
+            List<SuperDragReceiver> receivers = new List<SuperDragReceiver>();
             foreach (SuperDragReceiver r in SuperDragReceiver.allReceivers)
             {
                 if (r.TouchTest(eventData.position))
                 {
-                    drag.Add(r);
+                    receivers.Add(r);
                     r.DragDown(this);
                     if (r.occlusion)
                     {
@@ -102,7 +102,7 @@ namespace Assets.Scripts.SuperUI
                     }
                 }
             }
-            onDropTo.Invoke(drag);
+            onDropTo.Invoke(receivers);
         }
 
     }

@@ -57,10 +57,10 @@ namespace Assets.Scripts.SuperUI
             // gives left 75, right 125. Points on an edge count as inside.
             float left = rect.position.x - rect.sizeDelta.x * rect.pivot.x;
             float right = left + rect.sizeDelta.x;
-            float buttom = rect.position.y - rect.sizeDelta.y * rect.pivot.y;
-            float top = buttom + rect.sizeDelta.y;
+            float bottom = rect.position.y - rect.sizeDelta.y * rect.pivot.y;
+            float top = bottom + rect.sizeDelta.y;
 
-            if(pos.x < left || pos.x > right || pos.y < buttom || pos.y > top)
+            if(pos.x < left || pos.x > right || pos.y < bottom || pos.y > top)
             {
                 return false;
             }
